@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members, so attaching it changes no behaviour.
+/// </summary>
+public class MapTools : MonoBehaviour {
+    
+}
