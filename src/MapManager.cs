@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PriorityQueue;
+using Priority_Queue;
 
 public class MapManager : MonoBehaviour {
 
