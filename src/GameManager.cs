@@ -256,7 +256,7 @@ public class GameManager: MonoBehaviour
         {
             if (!u.isOutOfLevel)
             {
-                if ( u.unitDatas.unitType == UnitData.UnitType.NODE)
+                if ( u.unitDatas.unitType == Unit.UnitType.node)
                 {
                     unitsListRemaining.Add(u);
                 }
@@ -536,7 +536,7 @@ public class GameManager: MonoBehaviour
         {
             if (!ulist.Value.isOutOfLevel)
             {
-                if (ulist.Value.unitDatas.unitType != UnitData.UnitType.NODE)
+                if (ulist.Value.unitDatas.unitType != Unit.UnitType.node)
                 {
                     ulist.Value.unitConvert.ClearAlertDisbandUnit();
                 }
@@ -558,7 +558,7 @@ public class GameManager: MonoBehaviour
         // loop foreach friendly unit on map
         foreach ( KeyValuePair <string, Unit> unit in UnitsManager.Um.unitListGlobal)
         {
-            if (unit.Value.unitDatas.unitFaction == UnitData.UnitFaction.FRIENDLY)
+            if (unit.Value.unitDatas.unitFaction == Unit.UnitFaction.player)
             {
                 depthTileDone.Clear();
                 depthTileSelected.Clear();
@@ -607,7 +607,7 @@ public class GameManager: MonoBehaviour
         // An empty tile has no unit id and contributes 0.
         if ( unitId != null)
         {
-            if (UnitsManager.Um.unitListGlobal[unitId].unitDatas.unitFaction == UnitData.UnitFaction.FRIENDLY)
+            if (UnitsManager.Um.unitListGlobal[unitId].unitDatas.unitFaction == Unit.UnitFaction.player)
             {
                 if (UnitsManager.Um.unitListGlobal[unitId].unitDatas.unitFaction == unit.unitDatas.unitFaction)
                 {
@@ -875,7 +875,7 @@ public class GameManager: MonoBehaviour
         // Energy is spent for every action except None and Respawn, and only by friendly actors.
         if ( unitAction.actionType != UnitAction.ActionType.None && unitAction.actionType!=UnitAction.ActionType.Respawn)
         {
-            if (actor.unitDatas.unitFaction == UnitData.UnitFaction.FRIENDLY)
+            if (actor.unitDatas.unitFaction == Unit.UnitFaction.player)
             {
                 actor.ConsumeEnergy(unitAction.actionType);
             }

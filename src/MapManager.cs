@@ -247,7 +247,7 @@ public class MapManager : MonoBehaviour {
 				string unitId = virtualPositions ? nb.unitIdVirtual : nb.UnitId;
 				// Player units may pass through tiles held by other player units; the target tile
 				// is allowed even when occupied.
-				bool nbIsFree = string.IsNullOrEmpty(unitId) || (unit.unitDatas.unitFaction == UnitDatas.UnitFaction.Player && TeamManager.Tm.unitDictPlayer.ContainsKey(unitId));
+				bool nbIsFree = string.IsNullOrEmpty(unitId) || (unit.unitDatas.unitFaction == Unit.UnitFaction.player && TeamManager.Tm.unitDictPlayer.ContainsKey(unitId));
 				if (!nb.blocking && (nb == targetTile || nbIsFree)) {
 					float tileDistNew = tileDist [curTile] + UnitStepCheck (curTile, nb, unit);
                     float tileDistAbsNew = tileDistAbs[curTile] + 1f;
@@ -323,7 +323,7 @@ public class MapManager : MonoBehaviour {
             }
 
             unvisited.Remove(u);
-			if (u.blocking && (u.GetTileItem() == null || u.GetTileItem().itemDatas.itemType != ItemBlueprint.BlueprintType.Key)) {
+			if (u.blocking && (u.GetTileItem() == null || u.GetTileItem().itemDatas.itemType != ItemDatas.ItemType.key)) {
 				continue;
 			}
 

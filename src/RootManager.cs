@@ -70,9 +70,7 @@ public class RootManager : MonoBehaviour
     void Start () {
         MouseSensitivity = PlayerPrefs.GetFloat("MouseSensitivity", 1.0f);
         PadSensitivity = PlayerPrefs.GetFloat("PadSensitivity", 1.0f);         
-        // Loads from "CamVerticalSensitivity" while the setter saves under "CamSensitivity", so
-        // the stored keyboard value is not what is read back.
-        KeyboardSensitivity = PlayerPrefs.GetFloat("CamVerticalSensitivity", 1.0f);
+        KeyboardSensitivity = PlayerPrefs.GetFloat("CamSensitivity", 1.0f);
 		DisplayLandingScreen ();
     }
 

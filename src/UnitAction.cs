@@ -34,14 +34,11 @@ public class UnitAction
     public Tile tileTarget;
     public string value;
 
-    /// <summary>
-    /// The tileTarget argument is never stored, so the tileTarget field stays null unless it is set
-    /// after construction.
-    /// </summary>
     public UnitAction(ActionType _actionType, Unit _actor, Tile tileTarget = null)
     {
         this.actionType = _actionType;
         this.actor = _actor;
+        this.tileTarget = tileTarget;
     }
 
     /// <summary>

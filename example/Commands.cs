@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.InputSystem;
+using UnityEngine.StandIn;
+
+// One game run driven by input lines (wait, key, type, click, down, up, enter, exit, slide, look);
+// Run returns the text the line prints.
+public class Session
+{
+    public const float FrameTime = 1f / 30f;
+    GameObject pressed, over;
+
+    public bool Ended { get { return Host.QuitRequested; } }
+
+    public Session(string saveDir)
+    {
+        Directory.CreateDirectory(saveDir);
+        Host.Reset();
+        Host.PersistentDataPath = Path.GetFullPath(saveDir);
+        Scenes.Register();
+        Host.LoadFirstScene("root");
+        Frames(3);
+    }
+
+    public void Frames(int n)
+    {
+        for (int i = 0; i < n && !Host.QuitRequested; i++) Host.Frame(FrameTime);
+    }
+
+    public string Run(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return "";
+        int sp = line.IndexOf(' ');
+        string cmd = sp < 0 ? line : line.Substring(0, sp);
+        string arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+        GameObject go = null;
+        if (cmd == "click" || cmd == "down" || cmd == "enter" || cmd == "exit")
+        {
+            go = Find(arg);
+            if (go == null) return "no object named '" + arg + "'\n";
+        }
+        switch (cmd)
+        {
+            case "wait":
+                Frames(Math.Max(1, (int)Math.Round(float.Parse(arg, CultureInfo.InvariantCulture) / FrameTime)));
+                return "";
+            case "key":
+                Devices.PressKey(arg);
+                Frames(1);
+                return "";
+            case "type":
+                if (!Devices.TypeText(arg)) return "no input field has the focus\n";
+                Frames(1);
+                return "";
+            case "click":
+                PointAt(go);
+                Send(go, ExecuteEvents.pointerClickHandler);
+                Frames(1);
+                return "";
+            case "down":
+                PointAt(go);
+                pressed = go;
+                Devices.SetMouseButton("leftButton", true);
+                Send(go, ExecuteEvents.pointerDownHandler);
+                Frames(1);
+                return "";
+            case "up":
+                GameObject target = over != null ? over : pressed;
+                Devices.SetMouseButton("leftButton", false);
+                if (target != null) Send(target, ExecuteEvents.pointerUpHandler);
+                pressed = null;
+                Frames(1);
+                return "";
+            case "enter":
+                if (over != null && over != go) Send(over, ExecuteEvents.pointerExitHandler);
+                PointAt(go);
+                Send(go, ExecuteEvents.pointerEnterHandler);
+                Frames(1);
+                return "";
+            case "exit":
+                Send(go, ExecuteEvents.pointerExitHandler);
+                if (over == go) PointAt(null);
+                Frames(1);
+                return "";
+            case "slide":
+                int cut = arg.LastIndexOf(' ');
+                GameObject sgo = cut < 0 ? null : Find(arg.Substring(0, cut));
+                Slider slider = sgo != null ? sgo.GetComponent<Slider>() : null;
+                if (slider == null) return "no slider named '" + (cut < 0 ? arg : arg.Substring(0, cut)) + "'\n";
+                slider.value = float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture);
+                Frames(1);
+                return "";
+            case "look":
+                return Look.Screen();
+            default:
+                return "unknown line '" + line + "' (wait S, key K, type TEXT, click/down/enter/exit NAME, up, slide NAME V, look)\n";
+        }
+    }
+
+    void PointAt(GameObject go)
+    {
+        over = go;
+        Devices.SetPointerOver(go);
+    }
+
+    // As Unity's event system: the nearest object up the hierarchy with a handler gets the event.
+    void Send<T>(GameObject go, ExecuteEvents.EventFunction<T> f) where T : class, IEventSystemHandler
+    {
+        PointerEventData e = new PointerEventData(EventSystem.current)
+        {
+            button = PointerEventData.InputButton.Left,
+            position = Mouse.current.position.ReadValue(),
+            pointerEnter = over,
+            pointerPress = pressed
+        };
+        ExecuteEvents.ExecuteHierarchy(go, e, f);
+    }
+
+    // An object by name, or by a path of names ("TeamCard_unit_node/Slot0/AddButton").
+    public static GameObject Find(string path)
+    {
+        string[] parts = path.Split('/');
+        GameObject go = Host.FindAny(parts[0]);
+        for (int i = 1; i < parts.Length && go != null; i++)
+        {
+            Transform c = null;
+            foreach (Transform t in go.transform) if (t.name == parts[i]) { c = t; break; }
+            go = c != null ? c.gameObject : null;
+        }
+        return go;
+    }
+}

@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.StandIn;
+
+// The `look` line: what the screen shows, read from the scene objects and the game's managers.
+public static class Look
+{
+    public static string Screen()
+    {
+        StringBuilder s = new StringBuilder();
+        List<string> scenes = new List<string>();
+        for (int i = 0; i < SceneManager.sceneCount; i++) scenes.Add(SceneManager.GetSceneAt(i).name);
+        s.Append("scenes: ").Append(string.Join(", ", scenes)).Append('\n');
+
+        LandingManager lm = LandingManager.Lm;
+        if (lm != null && scenes.Contains("landing"))
+        {
+            s.Append("landing:");
+            foreach (CanvasGroup g in new[] { lm.saveNameForm, lm.prefsMenu, lm.credits })
+                if (g.gameObject.activeInHierarchy && g.alpha > 0.5f) s.Append(' ').Append(g.name);
+            s.Append('\n');
+        }
+        GameObject sel = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+        if (sel != null)
+        {
+            InputField f = sel.GetComponent<InputField>();
+            s.Append("focus: ").Append(sel.name).Append(f != null ? " '" + f.text + "'" : "").Append('\n');
+        }
+        IEnumerable<Slider> sliders = Host.AllObjects().Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Slider>()).Where(o => o != null);
+        if (sliders.Any()) s.Append("sliders: ").Append(string.Join(", ", sliders.Select(o => o.name + " " + o.value.ToString("0.##")))).Append('\n');
+        IEnumerable<string> buttons = Host.AllObjects().Where(o => o.activeInHierarchy && o.GetComponent<Button>() != null && Shown(o)).Select(o => o.name);
+        s.Append("buttons: ").Append(string.Join(" ", buttons)).Append('\n');
+
+        if (GameManager.Gm != null && scenes.Contains("GameMaster")) Game(s);
+        return s.ToString();
+    }
+
+    // A button counts as shown when no CanvasGroup above it is faded out.
+    static bool Shown(GameObject go)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            CanvasGroup g = t.GetComponent<CanvasGroup>();
+            if (g != null && g.alpha < 0.5f) return false;
+        }
+        return true;
+    }
+
+    static string Text(object owner, string field)
+    {
+        Text t = (Text)Wire.Get(owner, field);
+        return t != null ? t.text.Replace("\n", " / ") : "";
+    }
+
+    static string Where(Tile t)
+    {
+        return t == null ? "-" : t.tileDatas.tileId + " (" + t.tileDatas.X + "," + t.tileDatas.Y + "," + t.tileDatas.Z + ")";
+    }
+
+    static void Game(StringBuilder s)
+    {
+        GameManager gm = GameManager.Gm;
+        DialogboxManager dm = DialogboxManager.Dm;
+        if (CanvasManager.Can != null) s.Append("panel: ").Append(CanvasManager.Can.currentPanelType).Append('\n');
+        s.Append("paused: ").Append(gm.gameIsPaused).Append('\n');
+        if (dm != null)
+        {
+            s.Append("title: ").Append(dm.lastLevelTitle).Append('\n');
+            if (dm.messageBoxIsOn) s.Append("message: ").Append(Text(dm, "messageboxText")).Append(" [").Append(Text(dm, "closeAlertText")).Append("]\n");
+            GameObject cont = (GameObject)Wire.Get(dm, "promptBoxCont");
+            foreach (UIPromptCard c in cont.GetComponentsInChildren<UIPromptCard>())
+                s.Append("prompt: ").Append(c.mText.text.Replace("\n", " / ")).Append('\n');
+        }
+        s.Append("selected: ").Append(gm.selectedUnit != null ? gm.selectedUnit.unitDatas.unitId : "-").Append('\n');
+        if (UnitsManager.Um != null)
+            foreach (Unit u in UnitsManager.Um.unitListGlobal.Values.Where(u => u != null))
+            {
+                UnitDatas d = u.unitDatas;
+                s.Append("unit: ").Append(d.unitId).Append(' ').Append(d.unitFaction).Append(' ').Append(d.unitType)
+                    .Append(" structure ").Append(d.structureCur).Append('/').Append(d.structureMax)
+                    .Append(" plugins ").Append(string.Join("+", d.pluginsActive))
+                    .Append(u.isOutOfLevel ? " out" : " on " + Where(u.Tile)).Append('\n');
+            }
+        if (TeamManager.Tm != null)
+        {
+            TeamDatas td = TeamManager.Tm.teamDatas;
+            s.Append("energy: ").Append(TeamManager.Tm.EnergyCur.ToString("0.#")).Append('/').Append(TeamManager.Tm.EnergyCap.ToString("0.#"))
+                .Append(" cells: ").Append(td.cells).Append(" slots: ").Append(td.companionSlots)
+                .Append(" convert: ").Append(td.nodeUpgradeConvert).Append(" movetile: ").Append(td.nodeUpgradeMoveTile).Append('\n');
+            s.Append("plugins: ").Append(string.Join(", ", td.collectedPlugins.Select(p => p.type + (string.IsNullOrEmpty(p.unitId) ? "" : "@" + p.unitId)))).Append('\n');
+        }
+        if (gm.itemList != null)
+            foreach (Item i in gm.itemList.Values.Where(i => i != null))
+                s.Append("item: ").Append(i.itemDatas.itemId).Append(' ').Append(i.itemDatas.itemType)
+                    .Append(i.itemDatas.isUsed ? " used" : "").Append(i.itemDatas.isOperational ? " operational" : "")
+                    .Append(" on ").Append(Where(i.tile)).Append('\n');
+    }
+}
