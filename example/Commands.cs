@@ -125,7 +125,7 @@ public class Session
         ExecuteEvents.ExecuteHierarchy(go, e, f);
     }
 
-    // An object by name, or by a path of names ("TeamCard_unit_node/Slot0/AddButton").
+    // An object by name, or by a path of names or child indexes ("TeamCards/#0/Slot0/AddButton").
     public static GameObject Find(string path)
     {
         string[] parts = path.Split('/');
@@ -133,7 +133,9 @@ public class Session
         for (int i = 1; i < parts.Length && go != null; i++)
         {
             Transform c = null;
-            foreach (Transform t in go.transform) if (t.name == parts[i]) { c = t; break; }
+            int index = parts[i].StartsWith("#") && int.TryParse(parts[i].Substring(1), out int k) ? k : -1;
+            if (index >= 0 && index < go.transform.childCount) c = go.transform.GetChild(index);
+            else foreach (Transform t in go.transform) if (t.name == parts[i]) { c = t; break; }
             go = c != null ? c.gameObject : null;
         }
         return go;

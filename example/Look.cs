@@ -33,11 +33,29 @@ public static class Look
         }
         IEnumerable<Slider> sliders = Host.AllObjects().Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Slider>()).Where(o => o != null);
         if (sliders.Any()) s.Append("sliders: ").Append(string.Join(", ", sliders.Select(o => o.name + " " + o.value.ToString("0.##")))).Append('\n');
-        IEnumerable<string> buttons = Host.AllObjects().Where(o => o.activeInHierarchy && o.GetComponent<Button>() != null && Shown(o)).Select(o => o.name);
-        s.Append("buttons: ").Append(string.Join(" ", buttons)).Append('\n');
+        foreach (GameObject o in Host.AllObjects().Where(o => o.activeInHierarchy && Shown(o)
+            && o.GetComponents<Component>().Any(c => c is IPointerClickHandler && !(c is TileInteract))))
+            s.Append("clickable: ").Append(Path(o.transform)).Append(Caption(o)).Append('\n');
 
         if (GameManager.Gm != null && scenes.Contains("GameMaster")) Game(s);
         return s.ToString();
+    }
+
+    // The shortest name path Session.Find resolves to this object ("#i" for the i-th child).
+    static string Path(Transform t)
+    {
+        if (Session.Find(t.name) == t.gameObject || t.parent == null) return t.name;
+        int same = 0;
+        foreach (Transform c in t.parent) if (c.name == t.name) same++;
+        return Path(t.parent) + "/" + (same == 1 ? t.name : "#" + t.GetSiblingIndex());
+    }
+
+    static string Caption(GameObject o)
+    {
+        Text t = o.GetComponentInChildren<Text>();
+        TMPro.TMP_Text m = o.GetComponentInChildren<TMPro.TMP_Text>();
+        string c = t != null && t.text != "" ? t.text : m != null ? m.text : "";
+        return c == "" || c == o.name ? "" : " '" + c.Replace("\n", " / ") + "'";
     }
 
     // A button counts as shown when no CanvasGroup above it is faded out.
@@ -59,7 +77,7 @@ public static class Look
 
     static string Where(Tile t)
     {
-        return t == null ? "-" : t.tileDatas.tileId + " (" + t.tileDatas.X + "," + t.tileDatas.Y + "," + t.tileDatas.Z + ")";
+        return t == null ? "-" : t.tileDatas.tileId + " (" + t.tileDatas.X.ToString("0.##") + "," + t.tileDatas.Y.ToString("0.##") + "," + t.tileDatas.Z.ToString("0.##") + ")";
     }
 
     static void Game(StringBuilder s)
@@ -77,6 +95,12 @@ public static class Look
                 s.Append("prompt: ").Append(c.mText.text.Replace("\n", " / ")).Append('\n');
         }
         s.Append("selected: ").Append(gm.selectedUnit != null ? gm.selectedUnit.unitDatas.unitId : "-").Append('\n');
+        s.Append("reachable: ").Append(string.Join(" ", gm.curReachabledTiles.Where(t => t != null).Select(t => t.name))).Append('\n');
+        OverActionMenu menu = CanvasManager.Can != null ? CanvasManager.Can.overActionMenu : null;
+        if (menu != null && menu.isDisplayed)
+            s.Append("action menu on ").Append(menu.menuTile != null ? menu.menuTile.name : "-").Append(": ")
+                .Append(string.Join(" ", menu.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Option_")).Select(t => t.name)))
+                .Append(menu.menuTile != null && menu.menuTile.tileActions.Contains(UnitAction.ActionType.Movetile) ? " (movetile to step " + menu.menuTile.moveTileValue + ")" : "").Append('\n');
         if (UnitsManager.Um != null)
             foreach (Unit u in UnitsManager.Um.unitListGlobal.Values.Where(u => u != null))
             {

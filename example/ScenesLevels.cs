@@ -131,16 +131,16 @@ public static partial class Scenes
     }
 
     // level_00A: spawn in the west, the node's upgrades, an errand vessel to bind, a resource point,
-    // a wall with a locked door (key in the west), a sentry and the portal to level_00B in the east.
+    // a wall with a locked door (key in the west), a sentry off the way to the portal to level_00B in the east.
     static void Level00A()
     {
-        Grid(8, 5);
+        Grid(10, 6);
         Spawn("", 0, 2);
-        Spawn("level_00B", 6, 2);
+        Spawn("level_00B", 8, 2);
         Trigger("step0", 1, 2);
         Step(4, 0, 1, true);
         Step(4, 1, 0, true);
-        Wall(5, 0); Wall(5, 1); Wall(5, 3); Wall(5, 4);
+        Wall(5, 0); Wall(5, 1); Wall(5, 3); Wall(5, 4); Wall(5, 5);
 
         Blueprint("A_upgrade_convert", ItemBlueprint.BlueprintType.convert, 1, 3);
         Blueprint("A_upgrade_movetile", ItemBlueprint.BlueprintType.movetile, 3, 4);
@@ -163,10 +163,10 @@ public static partial class Scenes
         terminal.thisItem = terminal.GetComponent<Item>();
         terminal.itemRespawnCapsule = capsule;
 
-        Portal("A_portal_to_B", "level_00B", 7, 2, false, false);
+        Portal("A_portal_to_B", "level_00B", 9, 1, false, false);
 
         LevelUnit("unit_errand_A1", "errand", Unit.UnitFaction.neutral, Unit.UnitType.errand, 2, 3, 1);
-        LevelUnit("unit_sentry_A1", "sentry", Unit.UnitFaction.enemy, Unit.UnitType.sentry, 2, 7, 4);
+        LevelUnit("unit_sentry_A1", "sentry", Unit.UnitFaction.enemy, Unit.UnitType.sentry, 2, 9, 5);
     }
 
     // level_00B: the way back, the memory tower with a pair of paths, the entropy tower with its two

@@ -61,7 +61,7 @@ public static class Wire
     {
         for (Type k = t; k != null && k != typeof(MonoBehaviour) && k != typeof(object); k = k.BaseType)
             foreach (FieldInfo f in k.GetFields(Inst))
-                if (!f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized
+                if (!f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)
                     && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
                     yield return f;
     }

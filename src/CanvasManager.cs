@@ -178,6 +178,8 @@ public class CanvasManager : MonoBehaviour
     public void SetCardActive()
     {
         teamCardsCanvasGroup.DOFade(1f, 0.4f).SetEase(Ease.OutCubic);
+        teamCardsCanvasGroup.interactable = true;
+        teamCardsCanvasGroup.blocksRaycasts = true;
     }
 
     /// <summary>

@@ -39,6 +39,11 @@ public class SaveManager : MonoBehaviour
         if (File.Exists(SavePath))
         {
             saveGameData = JsonUtility.FromJson<SaveGameData>(File.ReadAllText(SavePath));
+            // JSON gives "" for a null string; an unfitted plugin has a null unitId.
+            foreach (PluginCollectedItem plugin in saveGameData.teamDatas.collectedPlugins)
+            {
+                if (plugin.unitId == "") { plugin.unitId = null; }
+            }
         }
         else
         {

@@ -169,7 +169,7 @@ public class Unit : MonoBehaviour
         else if (unitDatas.unitType == UnitType.sentry)
         {
             MoveDistance = 2f;
-            AttackStrength = 3f;
+            AttackStrength = 2f;
             DefenseStrengthBase = 2f;
             DisruptStrength = 2f;
         }

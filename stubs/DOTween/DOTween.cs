@@ -70,7 +70,7 @@ namespace DG.Tweening
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
         internal AnimationCurve curve;
-        internal bool unscaled, started, completed, active = true, playing = true;
+        internal bool unscaled, started, completed, active = true;
         internal TweenCallback onComplete;
         internal Object target;
         internal bool hasTarget;
@@ -99,7 +99,7 @@ namespace DG.Tweening
         internal void Step(float dt)
         {
             if (hasTarget && target == null) { Stop(); return; }
-            if (playing && Goto(time + dt)) Finish();
+            if (Goto(time + dt)) Finish();
         }
 
         internal void Finish()
@@ -163,13 +163,6 @@ namespace DG.Tweening
         public Sequence Append(Tween t) { lastStart = duration; return Insert(duration, t); }
         public Sequence Join(Tween t) { return Insert(lastStart, t); }
         public Sequence AppendInterval(float interval) { lastStart = duration; duration += interval; return this; }
-
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            var t = new Tweener { apply = e => { if (e >= 1) callback(); } };
-            lastStart = duration;
-            return Insert(duration, t);
-        }
     }
 
     // Runs every tween from one MonoBehaviour of its own, kept across scene loads.
@@ -209,14 +202,6 @@ namespace DG.Tweening
             tweens.RemoveAll(t => !t.active || t.sequence != null);
         }
 
-        internal static int KillAll(bool complete)
-        {
-            int n = 0;
-            foreach (Tween t in tweens.ToArray())
-                if (t.active && t.sequence == null) { t.Kill(complete); n++; }
-            return n;
-        }
-
         internal static Tweener Make<TV>(DOGetter<TV> getter, DOSetter<TV> setter, TV endValue, float duration, Func<TV, TV, float, TV> lerp, Object target)
         {
             TV start = default;
@@ -235,7 +220,6 @@ namespace DG.Tweening
     {
         public static void Init() { TweenManager.EnsureDriver(); }
         public static Sequence Sequence() { return TweenManager.Register(new Sequence()); }
-        public static int KillAll(bool complete = false) { return TweenManager.KillAll(complete); }
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) { return TweenManager.Make(getter, setter, endValue, duration, TweenManager.Lerp, null); }
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) { return TweenManager.Make(getter, setter, endValue, duration, TweenManager.Lerp, null); }
         public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) { return TweenManager.Make(getter, setter, endValue, duration, TweenManager.Lerp, null); }
@@ -263,10 +247,7 @@ namespace DG.Tweening
         }
 
         public static bool IsActive(this Tween t) { return t != null && t.active; }
-        public static bool IsPlaying(this Tween t) { return t != null && t.active && t.playing; }
-        public static bool IsComplete(this Tween t) { return t != null && t.completed; }
-        public static void Pause(this Tween t) { if (t != null) t.playing = false; }
-        public static void Play(this Tween t) { if (t != null) t.playing = true; }
+        public static bool IsPlaying(this Tween t) { return t != null && t.active; }
         public static float Duration(this Tween t, bool includeLoops = true) { return includeLoops ? (t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops) : t.duration; }
     }
 }

@@ -64,7 +64,6 @@ namespace UnityEngine.StandIn
 
         static void CopyComponent(Component src, Component dst, Dictionary<Object, Object> map)
         {
-            dst.name = src.go.name;
             if (src is Behaviour b) ((Behaviour)dst).isEnabled = b.isEnabled;
             for (var t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != null; t = t.BaseType)
                 CopyFields(t, src, dst, map, 0);

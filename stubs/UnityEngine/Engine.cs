@@ -178,7 +178,7 @@ namespace UnityEngine.StandIn
 
         internal static void WakeScene(SceneData sd) { foreach (var r in sd.Roots().ToArray()) Activate(r); }
 
-        static bool Running(MonoBehaviour mb) => mb.onEnabled && !mb.isDestroyed && mb.go != null && !mb.go.isDestroyed && mb.go.activeInHierarchy;
+        static bool Running(MonoBehaviour mb) => mb.onEnabled && !mb.isDestroyed && !mb.destroyQueued && mb.go != null && !mb.go.isDestroyed && !mb.go.destroyQueued && mb.go.activeInHierarchy;
 
         static List<MonoBehaviour> Behaviours()
         {

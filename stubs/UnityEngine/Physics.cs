@@ -12,7 +12,7 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        internal virtual float Distance(Vector3 a, Vector3 b) => float.MaxValue;
+        internal virtual float Distance(Vector3 a, Vector3 b, float limit) => float.MaxValue;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public virtual Vector3 ClosestPoint(Vector3 p) => transform.position;
 
@@ -49,12 +49,13 @@ namespace UnityEngine
                 return b;
             }
         }
-        internal override float Distance(Vector3 a, Vector3 b)
+        internal override float Distance(Vector3 a, Vector3 b, float limit)
         {
-            var bb = bounds;
+            var c = transform.TransformPoint(center);
             var ab = b - a;
-            float t = ab.sqrMagnitude > 0 ? Mathf.Clamp01(Vector3.Dot(bb.center - a, ab) / ab.sqrMagnitude) : 0;
-            if ((a + ab * t - bb.center).magnitude - bb.extents.magnitude > 1e3f) return float.MaxValue;
+            float t = ab.sqrMagnitude > 0 ? Mathf.Clamp01(Vector3.Dot(c - a, ab) / ab.sqrMagnitude) : 0;
+            float lower = (a + ab * t - c).magnitude - Vector3.Scale(size * 0.5f, transform.lossyScale).magnitude;
+            if (lower > limit) return lower;
             return SegmentMin(a, b, p => (ClosestPoint(p) - p).magnitude);
         }
     }
@@ -66,7 +67,7 @@ namespace UnityEngine
         float WorldRadius { get { var s = transform.lossyScale; return radius * Mathf.Max(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)); } }
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2);
         public override Vector3 ClosestPoint(Vector3 p) { var c = transform.TransformPoint(center); var d = p - c; return d.magnitude <= WorldRadius ? p : c + d.normalized * WorldRadius; }
-        internal override float Distance(Vector3 a, Vector3 b)
+        internal override float Distance(Vector3 a, Vector3 b, float limit)
         {
             var c = transform.TransformPoint(center); var ab = b - a;
             float t = ab.sqrMagnitude > 0 ? Mathf.Clamp01(Vector3.Dot(c - a, ab) / ab.sqrMagnitude) : 0;
@@ -79,7 +80,7 @@ namespace UnityEngine
         public Vector3 center = Vector3.zero;
         public float radius = 0.5f, height = 2f;
         public int direction = 1;
-        internal override float Distance(Vector3 a, Vector3 b)
+        internal override float Distance(Vector3 a, Vector3 b, float limit)
         {
             var axis = direction == 0 ? Vector3.right : direction == 2 ? Vector3.forward : Vector3.up;
             float half = Math.Max(0, height / 2 - radius);
@@ -128,7 +129,7 @@ namespace UnityEngine
         public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
             var res = new List<Collider>();
-            foreach (var c in Colliders(layerMask)) if (c.Distance(point0, point1) <= radius) res.Add(c);
+            foreach (var c in Colliders(layerMask)) if (c.Distance(point0, point1, radius) <= radius) res.Add(c);
             return res.ToArray();
         }
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
@@ -145,9 +146,9 @@ namespace UnityEngine
             Collider best = null; float bestD = float.MaxValue;
             foreach (var c in Colliders(layerMask))
             {
-                if (c.Distance(origin, origin + direction * len) > 1e-3f) continue;
+                if (c.Distance(origin, origin + direction * len, 1e-3f) > 1e-3f) continue;
                 float lo = 0, hi = len;
-                for (int i = 0; i < 40; i++) { float m = (lo + hi) / 2; if (c.Distance(origin, origin + direction * m) <= 1e-3f) hi = m; else lo = m; }
+                for (int i = 0; i < 40; i++) { float m = (lo + hi) / 2; if (c.Distance(origin, origin + direction * m, 1e-3f) <= 1e-3f) hi = m; else lo = m; }
                 if (hi < bestD) { bestD = hi; best = c; }
             }
             if (best == null) return false;

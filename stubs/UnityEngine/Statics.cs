@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -61,7 +62,8 @@ namespace UnityEngine
         public static void LogError(object message) => Write(LogType.Error, S(message));
         public static void LogError(object message, Object context) => Write(LogType.Error, S(message));
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(CultureInfo.InvariantCulture, format, args));
-        public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
+        public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message,
+            string.Join(Environment.NewLine, (e.StackTrace ?? "").Split('\n').Where(l => !l.Contains("System.Reflection") && !l.Contains("InvokeStub_")).Select(l => l.TrimEnd())));
         public static void LogException(Exception e, Object context) => LogException(e);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, S(message)); }

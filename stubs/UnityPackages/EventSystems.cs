@@ -17,7 +17,6 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) { currentEventSystem = eventSystem; }
         public EventSystem currentEventSystem { get; }
-        public GameObject selectedObject { get { return currentEventSystem != null ? currentEventSystem.currentSelectedGameObject : null; } }
     }
 
     public class PointerEventData : BaseEventData
@@ -26,21 +25,17 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public bool eligibleForClick { get; set; }
-        public int clickCount { get; set; }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
         public Vector2 screenPosition;
-        public bool isValid { get { return gameObject != null; } }
     }
 
     public class UIBehaviour : MonoBehaviour
@@ -132,13 +127,6 @@ namespace UnityEngine.EventSystems
             for (Transform t = over.transform.parent; t != null; t = t.parent)
                 if (t.GetComponent<UI.Graphic>() != null && Raycastable(t.gameObject, false))
                     raycastResults.Add(new RaycastResult { gameObject = t.gameObject, screenPosition = eventData.position });
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            var results = new List<RaycastResult>();
-            RaycastAll(new PointerEventData(this), results);
-            return results.Count > 0;
         }
 
         // A graphic must be a raycast target, and no CanvasGroup above may turn raycasts off.

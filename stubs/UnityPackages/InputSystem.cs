@@ -54,8 +54,7 @@ namespace UnityEngine.InputSystem
 {
     public enum Key
     {
-        None, Space, Enter, Tab, Backquote, Quote, Semicolon, Comma, Period, Slash, Backslash, LeftBracket, RightBracket,
-        Minus, Equals, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        None, Space, Enter, Tab, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9, Digit0,
         LeftShift, RightShift, LeftAlt, RightAlt, LeftCtrl, RightCtrl, Escape, LeftArrow, RightArrow, UpArrow, DownArrow,
         Backspace, PageDown, PageUp, Home, End, Insert, Delete, NumpadEnter
@@ -102,58 +101,19 @@ namespace UnityEngine.InputSystem
         }
 
         public KeyControl this[Key key] { get { return keys[key]; } }
-        public KeyControl spaceKey => keys[Key.Space];
-        public KeyControl enterKey => keys[Key.Enter];
-        public KeyControl tabKey => keys[Key.Tab];
-        public KeyControl escapeKey => keys[Key.Escape];
-        public KeyControl backspaceKey => keys[Key.Backspace];
-        public KeyControl deleteKey => keys[Key.Delete];
-        public KeyControl numpadEnterKey => keys[Key.NumpadEnter];
-        public KeyControl leftArrowKey => keys[Key.LeftArrow];
-        public KeyControl rightArrowKey => keys[Key.RightArrow];
-        public KeyControl upArrowKey => keys[Key.UpArrow];
-        public KeyControl downArrowKey => keys[Key.DownArrow];
-        public KeyControl leftShiftKey => keys[Key.LeftShift];
-        public KeyControl rightShiftKey => keys[Key.RightShift];
-        public KeyControl leftCtrlKey => keys[Key.LeftCtrl];
-        public KeyControl rightCtrlKey => keys[Key.RightCtrl];
-        public KeyControl leftAltKey => keys[Key.LeftAlt];
-        public KeyControl rightAltKey => keys[Key.RightAlt];
-        public KeyControl digit1Key => keys[Key.Digit1];
-        public KeyControl digit2Key => keys[Key.Digit2];
-        public KeyControl digit3Key => keys[Key.Digit3];
-        public KeyControl digit4Key => keys[Key.Digit4];
-        public KeyControl digit5Key => keys[Key.Digit5];
-        public KeyControl digit6Key => keys[Key.Digit6];
-        public KeyControl digit7Key => keys[Key.Digit7];
-        public KeyControl digit8Key => keys[Key.Digit8];
-        public KeyControl digit9Key => keys[Key.Digit9];
-        public KeyControl digit0Key => keys[Key.Digit0];
-        public KeyControl aKey => keys[Key.A];
-        public KeyControl bKey => keys[Key.B];
-        public KeyControl cKey => keys[Key.C];
-        public KeyControl dKey => keys[Key.D];
-        public KeyControl eKey => keys[Key.E];
-        public KeyControl fKey => keys[Key.F];
-        public KeyControl gKey => keys[Key.G];
-        public KeyControl hKey => keys[Key.H];
-        public KeyControl iKey => keys[Key.I];
-        public KeyControl jKey => keys[Key.J];
-        public KeyControl kKey => keys[Key.K];
-        public KeyControl lKey => keys[Key.L];
-        public KeyControl mKey => keys[Key.M];
-        public KeyControl nKey => keys[Key.N];
-        public KeyControl oKey => keys[Key.O];
-        public KeyControl pKey => keys[Key.P];
-        public KeyControl qKey => keys[Key.Q];
-        public KeyControl rKey => keys[Key.R];
-        public KeyControl sKey => keys[Key.S];
-        public KeyControl tKey => keys[Key.T];
-        public KeyControl uKey => keys[Key.U];
-        public KeyControl vKey => keys[Key.V];
-        public KeyControl wKey => keys[Key.W];
-        public KeyControl xKey => keys[Key.X];
-        public KeyControl yKey => keys[Key.Y];
+        public KeyControl spaceKey => keys[Key.Space]; public KeyControl enterKey => keys[Key.Enter]; public KeyControl tabKey => keys[Key.Tab]; public KeyControl escapeKey => keys[Key.Escape];
+        public KeyControl backspaceKey => keys[Key.Backspace]; public KeyControl deleteKey => keys[Key.Delete]; public KeyControl numpadEnterKey => keys[Key.NumpadEnter]; public KeyControl leftArrowKey => keys[Key.LeftArrow];
+        public KeyControl rightArrowKey => keys[Key.RightArrow]; public KeyControl upArrowKey => keys[Key.UpArrow]; public KeyControl downArrowKey => keys[Key.DownArrow]; public KeyControl leftShiftKey => keys[Key.LeftShift];
+        public KeyControl rightShiftKey => keys[Key.RightShift]; public KeyControl leftCtrlKey => keys[Key.LeftCtrl]; public KeyControl rightCtrlKey => keys[Key.RightCtrl]; public KeyControl leftAltKey => keys[Key.LeftAlt];
+        public KeyControl rightAltKey => keys[Key.RightAlt]; public KeyControl digit1Key => keys[Key.Digit1]; public KeyControl digit2Key => keys[Key.Digit2]; public KeyControl digit3Key => keys[Key.Digit3];
+        public KeyControl digit4Key => keys[Key.Digit4]; public KeyControl digit5Key => keys[Key.Digit5]; public KeyControl digit6Key => keys[Key.Digit6]; public KeyControl digit7Key => keys[Key.Digit7];
+        public KeyControl digit8Key => keys[Key.Digit8]; public KeyControl digit9Key => keys[Key.Digit9]; public KeyControl digit0Key => keys[Key.Digit0]; public KeyControl aKey => keys[Key.A];
+        public KeyControl bKey => keys[Key.B]; public KeyControl cKey => keys[Key.C]; public KeyControl dKey => keys[Key.D]; public KeyControl eKey => keys[Key.E];
+        public KeyControl fKey => keys[Key.F]; public KeyControl gKey => keys[Key.G]; public KeyControl hKey => keys[Key.H]; public KeyControl iKey => keys[Key.I];
+        public KeyControl jKey => keys[Key.J]; public KeyControl kKey => keys[Key.K]; public KeyControl lKey => keys[Key.L]; public KeyControl mKey => keys[Key.M];
+        public KeyControl nKey => keys[Key.N]; public KeyControl oKey => keys[Key.O]; public KeyControl pKey => keys[Key.P]; public KeyControl qKey => keys[Key.Q];
+        public KeyControl rKey => keys[Key.R]; public KeyControl sKey => keys[Key.S]; public KeyControl tKey => keys[Key.T]; public KeyControl uKey => keys[Key.U];
+        public KeyControl vKey => keys[Key.V]; public KeyControl wKey => keys[Key.W]; public KeyControl xKey => keys[Key.X]; public KeyControl yKey => keys[Key.Y];
         public KeyControl zKey => keys[Key.Z];
     }
 
@@ -169,14 +129,12 @@ namespace UnityEngine.InputSystem
             delta = Add("delta", new Vector2Control());
             leftButton = Add("leftButton", new ButtonControl());
             rightButton = Add("rightButton", new ButtonControl());
-            middleButton = Add("middleButton", new ButtonControl());
         }
 
         public Vector2Control position { get; }
         public Vector2Control delta { get; }
         public ButtonControl leftButton { get; }
         public ButtonControl rightButton { get; }
-        public ButtonControl middleButton { get; }
     }
 
     public enum InputActionType { Value, Button, PassThrough }
@@ -184,7 +142,6 @@ namespace UnityEngine.InputSystem
     public struct InputBinding
     {
         public string path;
-        public string name;
     }
 
     // Bindings are paths such as "<Keyboard>/tab" or "<Mouse>/leftButton".
@@ -203,7 +160,6 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public InputActionType type { get; }
         public bool enabled { get; private set; }
-        public IReadOnlyList<InputBinding> bindings { get { return bindingList; } }
 
         public BindingSyntax AddBinding(string path, string interactions = null, string processors = null, string groups = null)
         {
@@ -214,7 +170,7 @@ namespace UnityEngine.InputSystem
         public void Enable() { enabled = true; }
         public void Disable() { enabled = false; }
 
-        public List<InputControl> controls
+        List<InputControl> controls
         {
             get
             {
@@ -238,8 +194,6 @@ namespace UnityEngine.InputSystem
 
         public bool triggered { get { return AnyButton(b => b.wasPressedThisFrame); } }
         public bool IsPressed() { return AnyButton(b => b.isPressed); }
-        public bool WasPressedThisFrame() { return AnyButton(b => b.wasPressedThisFrame); }
-        public bool WasReleasedThisFrame() { return AnyButton(b => b.wasReleasedThisFrame); }
 
         public struct BindingSyntax
         {
@@ -247,27 +201,6 @@ namespace UnityEngine.InputSystem
             public BindingSyntax(InputAction action) { this.action = action; }
             public BindingSyntax AddBinding(string path) { return action.AddBinding(path); }
         }
-    }
-
-    public class InputActionMap
-    {
-        readonly List<InputAction> actionList = new List<InputAction>();
-        public InputActionMap(string name = null) { this.name = name; }
-        public string name { get; }
-        public IReadOnlyList<InputAction> actions { get { return actionList; } }
-        public bool enabled { get; private set; }
-
-        public InputAction AddAction(string name, InputActionType type = InputActionType.Value, string binding = null)
-        {
-            var action = new InputAction(name, type, binding);
-            actionList.Add(action);
-            if (enabled) action.Enable();
-            return action;
-        }
-
-        public InputAction FindAction(string nameOrId) { return actionList.Find(a => string.Equals(a.name, nameOrId, StringComparison.OrdinalIgnoreCase)); }
-        public void Enable() { enabled = true; actionList.ForEach(a => a.Enable()); }
-        public void Disable() { enabled = false; actionList.ForEach(a => a.Disable()); }
     }
 }
 
@@ -307,7 +240,6 @@ namespace UnityEngine.InputSystem.UI
                 data.button = (PointerEventData.InputButton)i;
                 if (buttons[i].wasPressedThisFrame)
                 {
-                    data.pressPosition = data.position;
                     GameObject go = ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.pointerDownHandler);
                     pressed[i] = go != null ? go : ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
                 }
@@ -321,7 +253,6 @@ namespace UnityEngine.InputSystem.UI
                     if (press != null && press == click)
                     {
                         data.eligibleForClick = true;
-                        data.clickCount = 1;
                         ExecuteEvents.Execute(click, data, ExecuteEvents.pointerClickHandler);
                     }
                 }

@@ -22,19 +22,12 @@ namespace UnityEngine.Rendering.PostProcessing
     }
 
     [Serializable] public sealed class FloatParameter : ParameterOverride<float> { }
-    [Serializable] public sealed class BoolParameter : ParameterOverride<bool> { }
 
-    public abstract class PostProcessEffectSettings : ScriptableObject
-    {
-        public bool active = true;
-        public BoolParameter enabled = new BoolParameter();
-    }
+    public abstract class PostProcessEffectSettings : ScriptableObject { }
 
     public sealed class DepthOfField : PostProcessEffectSettings
     {
         public FloatParameter focusDistance = new FloatParameter { value = 10f };
-        public FloatParameter aperture = new FloatParameter { value = 5.6f };
-        public FloatParameter focalLength = new FloatParameter { value = 50f };
     }
 
     public sealed class PostProcessProfile : ScriptableObject
@@ -48,8 +41,6 @@ namespace UnityEngine.Rendering.PostProcessing
             return s;
         }
 
-        public bool HasSettings<T>() where T : PostProcessEffectSettings { return settings.Exists(s => s is T); }
-
         public bool TryGetSettings<T>(out T outSetting) where T : PostProcessEffectSettings
         {
             outSetting = (T)settings.Find(s => s is T);
@@ -61,9 +52,6 @@ namespace UnityEngine.Rendering.PostProcessing
     public sealed class PostProcessVolume : MonoBehaviour
     {
         public PostProcessProfile sharedProfile;
-        public bool isGlobal;
-        public float weight = 1f;
-        public float priority;
         [NonSerialized] PostProcessProfile m_InternalProfile;
 
         public PostProcessProfile profile

@@ -8,8 +8,6 @@ namespace TMPro
     {
         [SerializeField] string m_text = "";
         public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
-        public float fontSize = 36f;
-        public bool richText = true;
     }
 
     public class TextMeshProUGUI : TMP_Text { }

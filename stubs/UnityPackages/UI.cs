@@ -86,14 +86,9 @@ namespace UnityEngine.Events
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public class Canvas : Behaviour
     {
         public float scaleFactor = 1f;
-        public RenderMode renderMode;
-        public int sortingOrder;
-        public Camera worldCamera;
     }
 
     public class CanvasGroup : Behaviour
@@ -117,10 +112,7 @@ namespace UnityEngine.UI
 {
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800, 600);
-        public float matchWidthOrHeight;
     }
 
     public abstract class Graphic : UIBehaviour
@@ -147,24 +139,13 @@ namespace UnityEngine.UI
     {
         [SerializeField] string m_Text = "";
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize = 14;
-        public bool supportRichText = true;
     }
 
-    public class Image : MaskableGraphic
-    {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public Type type;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
-    }
-
-    public class RawImage : MaskableGraphic { }
+    public class Image : MaskableGraphic { }
 
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
-        public Graphic targetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
@@ -212,8 +193,6 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public virtual float value { get { return m_Value; } set { Set(value, true); } }
-        public float normalizedValue { get { return maxValue == minValue ? 0 : (m_Value - minValue) / (maxValue - minValue); } set { this.value = minValue + (maxValue - minValue) * value; } }
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
 
         void Set(float input, bool notify)
         {
@@ -229,16 +208,12 @@ namespace UnityEngine.UI
     public class InputField : Selectable, ISelectHandler, IDeselectHandler
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         public Text textComponent;
-        public int characterLimit;
         [NonSerialized] bool focused;
 
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public bool isFocused { get { return focused; } }
 
         public string text
@@ -247,7 +222,6 @@ namespace UnityEngine.UI
             set
             {
                 string v = value ?? "";
-                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
                 if (v == m_Text) return;
                 m_Text = v;
                 if (textComponent != null) textComponent.text = v;
@@ -262,12 +236,7 @@ namespace UnityEngine.UI
             focused = true;
         }
 
-        public void DeactivateInputField()
-        {
-            if (!focused) return;
-            focused = false;
-            m_OnEndEdit.Invoke(m_Text);
-        }
+        public void DeactivateInputField() { focused = false; }
 
         public virtual void OnSelect(BaseEventData eventData) { ActivateInputField(); }
         public virtual void OnDeselect(BaseEventData eventData) { DeactivateInputField(); }
