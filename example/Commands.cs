@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using UnityEngine.InputSystem;
 using UnityEngine.StandIn;
 
-// One game run driven by input lines (wait, key, type, click, down, up, enter, exit, slide, look);
+// One game run driven by input lines (wait, key, type, click, down, up, enter, exit, slide, drag, look);
 // Run returns the text the line prints.
 public class Session
 {
@@ -25,6 +25,7 @@ public class Session
         Directory.CreateDirectory(saveDir);
         Host.Reset();
         Host.PersistentDataPath = Path.GetFullPath(saveDir);
+        Devices.SetMousePosition(new Vector2(Screen.width / 2f, Screen.height / 2f));
         Scenes.Register();
         Host.LoadFirstScene("root");
         Frames(3);
@@ -42,6 +43,20 @@ public class Session
         int sp = line.IndexOf(' ');
         string cmd = sp < 0 ? line : line.Substring(0, sp);
         string arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+        try
+        {
+            return Do(line, cmd, arg);
+        }
+        catch (Exception e)
+        {
+            // As Unity logs an exception thrown by a handler and goes on.
+            Exception inner = e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+            return inner.GetType().Name + ": " + inner.Message + "\n" + (inner.StackTrace ?? "").Split('\n')[0].Trim() + "\n";
+        }
+    }
+
+    string Do(string line, string cmd, string arg)
+    {
         GameObject go = null;
         if (cmd == "click" || cmd == "down" || cmd == "enter" || cmd == "exit")
         {
@@ -63,6 +78,7 @@ public class Session
                 return "";
             case "click":
                 PointAt(go);
+                Devices.PressKey("leftButton");
                 Send(go, ExecuteEvents.pointerClickHandler);
                 Frames(1);
                 return "";
@@ -99,16 +115,26 @@ public class Session
                 slider.value = float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture);
                 Frames(1);
                 return "";
+            case "drag":
+                string[] d = arg.Split(' ');
+                Devices.SetMouseButton("rightButton", true);
+                Devices.SetMouseDelta(new Vector2(float.Parse(d[0], CultureInfo.InvariantCulture), float.Parse(d[1], CultureInfo.InvariantCulture)));
+                Frames(1);
+                Devices.SetMouseButton("rightButton", false);
+                Frames(1);
+                return "";
             case "look":
                 return Look.Screen();
             default:
-                return "unknown line '" + line + "' (wait S, key K, type TEXT, click/down/enter/exit NAME, up, slide NAME V, look)\n";
+                return "unknown line '" + line + "' (wait S, key K, type TEXT, click/down/enter/exit NAME, up, slide NAME V, drag DX DY, look)\n";
         }
     }
 
+    // The pointer onto the object; onto its place on the screen when it is a UI object.
     void PointAt(GameObject go)
     {
         over = go;
+        if (go != null && go.transform is RectTransform) Devices.SetMousePosition(go.transform.position);
         Devices.SetPointerOver(go);
     }
 

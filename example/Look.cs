@@ -20,10 +20,9 @@ public static class Look
         LandingManager lm = LandingManager.Lm;
         if (lm != null && scenes.Contains("landing"))
         {
-            s.Append("landing:");
-            foreach (CanvasGroup g in new[] { lm.saveNameForm, lm.prefsMenu, lm.credits })
-                if (g.gameObject.activeInHierarchy && g.alpha > 0.5f) s.Append(' ').Append(g.name);
-            s.Append('\n');
+            IEnumerable<string> open = new[] { lm.saveNameForm, lm.prefsMenu, lm.credits }
+                .Where(g => g.gameObject.activeInHierarchy && g.alpha > 0.5f).Select(g => g.name);
+            s.Append("landing: ").Append(open.Any() ? string.Join(" ", open) : "menu").Append('\n');
         }
         GameObject sel = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
         if (sel != null)
@@ -89,6 +88,8 @@ public static class Look
         if (dm != null)
         {
             s.Append("title: ").Append(dm.lastLevelTitle).Append('\n');
+            if (CanvasManager.Can != null && CanvasManager.Can.currentPanelType == CanvasManager.PanelType.Log)
+                s.Append("logs: ").Append(Text(dm, "logsboxText")).Append('\n');
             if (dm.messageBoxIsOn) s.Append("message: ").Append(Text(dm, "messageboxText")).Append(" [").Append(Text(dm, "closeAlertText")).Append("]\n");
             GameObject cont = (GameObject)Wire.Get(dm, "promptBoxCont");
             foreach (UIPromptCard c in cont.GetComponentsInChildren<UIPromptCard>())

@@ -181,6 +181,7 @@ public static partial class Scenes
         ItemPortal end = Portal("B_portal_end", "", 7, 2, true, true, "mainKeyActiveEnergy");
 
         ItemEntropyTower entropy = Item<ItemEntropyTower>("B_entropy_tower", ItemDatas.ItemType.entropyTower, 3, 0, true).Art(4);
+        ((Cinemachine.CinemachineVirtualCamera)Get(entropy, "vCam")).Priority = 0;
         entropy.Set("pathActive", new List<bool> { false, false }).Set("entropyColumn", entropy.GetComponent<Item>()).Set("exitPortal", end);
         Step(2, 1, 1, true);
         Step(4, 1, 1, true);
@@ -193,6 +194,7 @@ public static partial class Scenes
         PairSibling pair = new PairSibling();
         pair.siblingArr[0] = MemoryPath("B_memory_path_0", 2, 4, memory);
         pair.siblingArr[1] = MemoryPath("B_memory_path_1", 4, 4, memory);
+        ((Cinemachine.CinemachineVirtualCamera)Get(memory, "vCam")).Priority = 0;
         memory.Set("siblingList", new List<PairSibling> { pair }).Set("exitPortal", end);
 
         Step(7, 4, 1, true);

@@ -12,7 +12,7 @@ public static partial class Scenes
     static void GameMaster()
     {
         GameObject managers = Go("Managers");
-        MapManager map = Add<MapManager>("MapManager", managers.transform);
+        Add<MapManager>("MapManager", managers.transform);
         Add<ItemsManager>("ItemsManager", managers.transform);
         Add<UnitsManager>("UnitsManager", managers.transform);
         Add<TeamManager>("TeamManager", managers.transform);
@@ -21,9 +21,11 @@ public static partial class Scenes
         inputs.Add<InputManager>();
         Add<EventSystem>("EventSystem");
 
-        // camera rig
+        // camera rig: the main vcam rides it; the camera follows the live vcam (a tower's takes over)
         CameraManager cam = Add<CameraManager>("CameraRig");
-        Camera camera = Add<Camera>("CameraMain", cam.transform, 0, 0, -14);
+        Add<Cinemachine.CinemachineVirtualCamera>("RigVcam", cam.transform, 0, 0, -14);
+        Camera camera = Add<Camera>("CameraMain");
+        camera.gameObject.Add<Cinemachine.CinemachineBrain>();
         AutoFocus focus = cam.gameObject.Add<AutoFocus>().Set("camTranform", camera.transform);
         cam.Set("autoFocus", focus);
 
@@ -60,7 +62,7 @@ public static partial class Scenes
         actionMenu.GetComponent<CanvasGroup>().blocksRaycasts = false;
 
         Transform scanCards = Ui("ScanCardsCont", ui).transform;
-        DialogboxManager dm = Dialogbox(ui);
+        Dialogbox(ui);
         CanvasGroup screenFader = Panel("ScreenFader", ui, 1f);
         CanvasGroup levelFader = Panel("LevelFader", ui, 1f, true);
 
@@ -105,11 +107,10 @@ public static partial class Scenes
         return Host.BuildPrefab(name, go => { Rect(go); go.Add<Image>(); });
     }
 
-    static DialogboxManager Dialogbox(Transform ui)
+    static void Dialogbox(Transform ui)
     {
         DialogboxManager dm = Ui("DialogboxManager", ui).Add<DialogboxManager>();
         CanvasGroup message = Panel("MessageCanvas", ui);
-        message.alpha = 0f;
         GameObject veil = Ui("MessageVeil", message.transform);
         GameObject box = Ui("MessageBox", message.transform);
         Text text = Label("MessageText", box.transform);
@@ -137,7 +138,6 @@ public static partial class Scenes
             .Set("promptbox", prompt).Set("promptBoxCont", promptCont).Set("promptCardPrefab", card);
         dm.logsCanvasGroup = logs;
         dm.logsRectTransform = Rect(logs.gameObject);
-        return dm;
     }
 
     // Cursor images over everything, kept across loads by PointersManager.

@@ -31,7 +31,8 @@ public static partial class Scenes
     {
         Add<RootManager>("RootManager").Set("openingLevel", "level_00A");
         Add<SaveManager>("SaveManager");
-        Add<AudioManager>("AudioManager").Art();
+        AudioManager am = Add<AudioManager>("AudioManager").Art();
+        foreach (AudioSource a in am.GetComponentsInChildren<AudioSource>()) a.loop = !a.name.StartsWith("unitSel");
     }
 
     // A camera looking at a target, a pan camera and the canvas with its fader: the common frame
@@ -39,6 +40,7 @@ public static partial class Scenes
     static Transform MenuFrame(out Canvas canvas, out GameObject panVcam, out Transform target, out Transform cam)
     {
         cam = Add<Camera>("CameraMain", null, 0, 1, -10).transform;
+        cam.gameObject.Add<Cinemachine.CinemachineBrain>();
         target = Go("CameraTarget", null, 0, 1, 0).transform;
         panVcam = Add<Cinemachine.CinemachineVirtualCamera>("PanVcam", null, 0, 1, -10).gameObject;
         canvas = Canvas("Canvas");
@@ -56,14 +58,14 @@ public static partial class Scenes
         volume.sharedProfile = profile;
         Add<AutoFocus>("AutoFocus", null, 0, 1, 0).Set("camTranform", cam);
 
-        InputField nameField = null;
         CanvasGroup saveNameForm = Panel("SaveNameForm", ui);
         saveNameForm.gameObject.SetActive(false);
-        nameField = Input("SaveNameField", saveNameForm.transform);
+        InputField nameField = Input("SaveNameField", saveNameForm.transform);
         saveNameForm.gameObject.Add<UISaveNameForm>().Set("saveNameField", nameField)
             .Set("enterNote", Label("EnterNote", saveNameForm.transform, "press [enter]").gameObject);
-        Button("SaveNameCancel", saveNameForm.transform, () => Show(saveNameForm, false), () => saveNameForm.gameObject.SetActive(false));
+        Button("SaveNameCancel", saveNameForm.transform, () => saveNameForm.gameObject.SetActive(false));
 
+        // The sliders set RootManager's settings (kept from the root scene).
         CanvasGroup prefs = Panel("PrefsMenu", ui);
         RootManager rm = RootManager.Rm;
         Slider("MouseSensitivity", prefs.transform, rm.MouseSensitivity, v => RootManager.Rm.MouseSensitivity = v);
@@ -71,16 +73,16 @@ public static partial class Scenes
         Slider("PadSensitivity", prefs.transform, rm.PadSensitivity, v => RootManager.Rm.PadSensitivity = v);
         Button("PrefsClose", prefs.transform, lm.HidePrefsMenu);
 
-        CanvasGroup credits = Panel("Credits", ui);
+        CanvasGroup credits = Panel("CreditsPanel", ui);
         Label("CreditsText", credits.transform, "a hex-tile tactics game");
         Button("CreditsClose", credits.transform, lm.HideCredits);
 
-        Transform menu = Ui("MainMenu", ui).transform;
-        Button("NewGame", menu, lm.GameNew, () => Show(saveNameForm, true), lm.InitNewGameField);
-        Button("Load", menu, lm.GameLoad);
+        Transform menu = Ui("MainMenu", ui, -600f).transform;
+        Button("NewGame", menu, lm.GameNew, () => Show(saveNameForm), lm.InitNewGameField).transform.localPosition = new Vector3(0, 100, 0);
+        Button("Load", menu, lm.GameLoad).transform.localPosition = new Vector3(0, 50, 0);
         Button("Prefs", menu, lm.DisplayPrefsMenu);
-        Button("Credits", menu, lm.DisplayCredits);
-        Button("Quit", menu, lm.GameQuit);
+        Button("Credits", menu, lm.DisplayCredits).transform.localPosition = new Vector3(0, -50, 0);
+        Button("Quit", menu, lm.GameQuit).transform.localPosition = new Vector3(0, -100, 0);
 
         CanvasGroup fader = Panel("Fader", ui, 1f, true);
         lm.Set("landingVolume", volume).Set("processProfile", profile)

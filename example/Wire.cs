@@ -150,6 +150,7 @@ public static class Wire
             return t == typeof(RectTransform) ? (Component)Rect(go) : go.transform;
         Component c = go.GetComponent(t) ?? go.AddComponent(t);
         Defaults(c);
+        if (c is AudioSource a) a.clip = AudioClip.Create(go.name, 44100 * 60, 1, 44100, false);
         return c;
     }
 
@@ -223,19 +224,21 @@ public static class Wire
 
     public static Canvas Canvas(string name, Transform parent = null)
     {
+        // A root canvas is an overlay: centred on the screen, its world units are screen pixels.
         GameObject go = Ui(name, parent);
+        if (parent == null) go.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         Canvas c = go.Add<Canvas>();
         c.scaleFactor = 1f;
         go.Add<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
         return c;
     }
 
-    // The CanvasGroup fades that the inspector wires to buttons as plain property sets.
-    public static void Show(CanvasGroup g, bool on)
+    // A panel shown as the inspector wires it to a button: activated, opaque, taking input.
+    public static void Show(CanvasGroup g)
     {
         g.gameObject.SetActive(true);
-        g.alpha = on ? 1f : 0f;
-        g.interactable = on;
-        g.blocksRaycasts = on;
+        g.alpha = 1f;
+        g.interactable = true;
+        g.blocksRaycasts = true;
     }
 }

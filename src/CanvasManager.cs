@@ -330,9 +330,16 @@ public class CanvasManager : MonoBehaviour
         unit.scanCard = card;
     }
 
+    /// <summary>
+    /// Items made during play (decoys) have no scan card.
+    /// </summary>
     public void DisplayItemScanCard(Item item, bool display)
     {
-        DisplayScanCard(itemScanCards[item], display);
+        ScanCard card;
+        if (itemScanCards.TryGetValue(item, out card))
+        {
+            DisplayScanCard(card, display);
+        }
     }
 
     public void DisplayUnitScanCard(Unit unit, bool display)

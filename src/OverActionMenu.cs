@@ -35,6 +35,11 @@ public class OverActionMenu : MonoBehaviour {
 	private List<GameObject> optionObjs = new List<GameObject> ();
 	private Tweener fadeTweener;
 
+	// PointersManager is kept across loads: each GameMaster's menu hands itself over.
+	void Start () {
+		PointersManager.Pm._overActionMenu = this;
+	}
+
 	public void DisplayMenu (bool display) {
 		if (display) {
 			ClearOptions ();

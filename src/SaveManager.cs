@@ -47,7 +47,7 @@ public class SaveManager : MonoBehaviour
         }
         else
         {
-            saveGameData = new SaveGameData();
+            CreateSave();
         }
     }
 

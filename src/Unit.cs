@@ -111,6 +111,10 @@ public class Unit : MonoBehaviour
                 if (GameManager.Gm.selectedUnit == this)
                 {
                     GameManager.Gm.StoreAllTileActions();
+                    if (unitAI.convertRefused)
+                    {
+                        DialogboxManager.Dm.AddMessageStack(new string[] { "113" });
+                    }
                 }
             }
         }

@@ -16,6 +16,8 @@ public class UnitAI : MonoBehaviour
     private float sentryDelay = 1.5f;
     [SerializeField]
     private int tileLevelMax = 4;
+    // an errand vessel in view could not be converted for want of a slot (message "113")
+    public bool convertRefused;
 
     private void Awake()
     {
@@ -41,6 +43,7 @@ public class UnitAI : MonoBehaviour
             tile.tileActions.Clear();
         }
         GameManager.Gm.newReachabledTiles.Clear();
+        convertRefused = false;
 
         if (!unit.actionActive && !unit.isOutOfLevel)
         {
@@ -143,7 +146,7 @@ public class UnitAI : MonoBehaviour
             }
             else
             {
-                DialogboxManager.Dm.AddMessageStack(new string[] { "113" });
+                convertRefused = true;
             }
         }
 

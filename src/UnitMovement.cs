@@ -7,7 +7,6 @@ using DG.Tweening;
 public class UnitMovement : MonoBehaviour
 {
     Unit unit;
-    public bool isMoving;
     [SerializeField]
     private float moveSpeed = 4f;
     [SerializeField]
@@ -49,7 +48,6 @@ public class UnitMovement : MonoBehaviour
         {
             yield return new WaitForSeconds(delay);
         }
-        isMoving = true;
         unit.unitAudio.PlayMove();
         unit.unitMesh.SetAnimationState(true);
 
@@ -67,7 +65,6 @@ public class UnitMovement : MonoBehaviour
             }
         }
 
-        isMoving = false;
         walk = null;
         unit.unitAudio.StopMove();
         unit.unitMesh.SetAnimationState(false);

@@ -198,7 +198,12 @@ namespace DG.Tweening
         internal static void Update(float dt, float unscaledDt)
         {
             foreach (Tween t in tweens.ToArray())
-                if (t.active && t.sequence == null) t.Step(t.unscaled ? unscaledDt : dt);
+                if (t.active && t.sequence == null)
+                {
+                    // Safe mode: a tween whose target throws is killed, the others go on.
+                    try { t.Step(t.unscaled ? unscaledDt : dt); }
+                    catch (Exception e) { t.active = false; Debug.LogWarning("DOTween: tween killed: " + e.Message); }
+                }
             tweens.RemoveAll(t => !t.active || t.sequence != null);
         }
 

@@ -17,7 +17,7 @@ namespace UnityEngine.StandIn
         {
             if (Object.Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var src = original as GameObject ?? (original as Component)?.go;
-            if (src == null) return original.CloneAsset();
+            if (src == null) throw new ArgumentException("Only GameObjects and components are cloned by this stand-in.");
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var sd = parent != null ? parent.go.sd : Engine.Target();
             var root = CloneGo(src, map, sd);
@@ -30,9 +30,7 @@ namespace UnityEngine.StandIn
             else if (parent == null || worldStays)
             {
                 t.position = src.tr.position; t.rotation = src.tr.rotation;
-                var ps = parent != null ? parent.lossyScale : Vector3.one;
-                var ws = src.tr.lossyScale;
-                t.ls = new Vector3(ps.x != 0 ? ws.x / ps.x : 0, ps.y != 0 ? ws.y / ps.y : 0, ps.z != 0 ? ws.z / ps.z : 0);
+                t.ls = Transform.Div(src.tr.lossyScale, parent != null ? parent.lossyScale : Vector3.one);
             }
             if (root.activeInHierarchy) Engine.Activate(root);
             return original is GameObject ? root : map[original];
@@ -42,7 +40,7 @@ namespace UnityEngine.StandIn
         {
             var t = (Transform)Activator.CreateInstance(src.tr.GetType(), true);
             t.CopyFrom(src.tr);
-            var g = new GameObject(src.name, t, true) { layer = src.layer, tag = src.tag, isStatic = src.isStatic };
+            var g = new GameObject(src.name, t, true) { layer = src.layer, tag = src.tag };
             g.active = src.active;
             g.sd = sd; sd?.objects.Add(g);
             map[src] = g; map[src.tr] = t;

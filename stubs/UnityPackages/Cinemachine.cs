@@ -1,4 +1,5 @@
-// Stands in for Cinemachine's virtual camera (its fields only; no camera brain).
+// Stands in for Cinemachine's virtual camera and its brain (the camera takes the live vcam's pose).
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Cinemachine
@@ -11,5 +12,22 @@ namespace Cinemachine
         public int Priority { get { return m_Priority; } set { m_Priority = value; } }
         public Transform Follow { get { return m_Follow; } set { m_Follow = value; } }
         public Transform LookAt { get { return m_LookAt; } set { m_LookAt = value; } }
+        internal static readonly List<CinemachineVirtualCamera> active = new List<CinemachineVirtualCamera>();
+        void OnEnable() { active.Remove(this); active.Add(this); }
+        void OnDisable() { active.Remove(this); }
+    }
+
+    // Live vcam: the active one of highest priority, the latest enabled on a tie.
+    public class CinemachineBrain : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            CinemachineVirtualCamera live = null;
+            CinemachineVirtualCamera.active.RemoveAll(v => v == null);
+            foreach (CinemachineVirtualCamera v in CinemachineVirtualCamera.active) if (live == null || v.Priority >= live.Priority) live = v;
+            if (live == null) return;
+            transform.position = live.transform.position;
+            transform.rotation = live.transform.rotation;
+        }
     }
 }

@@ -205,7 +205,7 @@ namespace UnityEngine.UI
     }
 
     // Typing reaches it through Devices.TypeText while it is selected and focused; Enter ends the edit.
-    public class InputField : Selectable, ISelectHandler, IDeselectHandler
+    public class InputField : Selectable, ISelectHandler, IDeselectHandler, IPointerClickHandler
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
@@ -240,6 +240,7 @@ namespace UnityEngine.UI
 
         public virtual void OnSelect(BaseEventData eventData) { ActivateInputField(); }
         public virtual void OnDeselect(BaseEventData eventData) { DeactivateInputField(); }
+        public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField(); }
 
         void Update()
         {
