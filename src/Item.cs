@@ -69,6 +69,7 @@ public class Item : MonoBehaviour {
         if (key != null) {
             key.ActiveStateAnim();
             key.door.OpenDoor();
+            SetRenderState(false);
         }
         ItemDoor door = GetComponent<ItemDoor>();
         if (door != null) {
@@ -81,8 +82,8 @@ public class Item : MonoBehaviour {
     }
 
     public void SetRenderState(bool visible) {
-        // Picked-up items (blueprints, cells) stay hidden once used.
-        bool pickedUp = itemDatas.isUsed && (itemDatas.itemType == ItemDatas.ItemType.blueprint || itemDatas.itemType == ItemDatas.ItemType.cell);
+        // Picked-up items (keys, blueprints, cells) stay hidden once used.
+        bool pickedUp = itemDatas.isUsed && (itemDatas.itemType == ItemDatas.ItemType.key || itemDatas.itemType == ItemDatas.ItemType.blueprint || itemDatas.itemType == ItemDatas.ItemType.cell);
         foreach (GameObject obj in renderObjs) {
             obj.SetActive(visible && !pickedUp);
         }

@@ -48,6 +48,7 @@ public class LevelTests : GameTest
         Assert.Same(T("tile_0_2"), Node.Tile);
         Assert.Equal("unit_node", T("tile_0_2").UnitId);
         Assert.Equal(0, Num(Node));
+        Assert.Equal("20", ((TMPro.TextMeshProUGUI)Wire.Get(CanvasManager.Can.uiRessourcesAmount, "totalResource")).text);
         foreach (Unit u in UnitsManager.Um.unitListGlobal.Values) Assert.NotNull(u.scanCard);
         Assert.Same(Node, GameManager.Gm.selectedUnit);
         Assert.True(Vector3.Distance(CameraManager.Cam.transform.position, Node.transform.position) < 0.05f);
@@ -67,14 +68,16 @@ public class LevelTests : GameTest
         Assert.Contains(Comp.Tile, Node.Tile.neighbours);
         Assert.Equal(1, Num(Comp));
 
+        System.Collections.Generic.List<AudioSource> sel = (System.Collections.Generic.List<AudioSource>)Wire.Get(AudioManager.Am, "unitSel");
+        Assert.DoesNotContain(sel, a => a.isPlaying);
         Play("key 2");
         Assert.Same(Comp, GameManager.Gm.selectedUnit);
-        Assert.Contains((System.Collections.Generic.List<AudioSource>)Wire.Get(AudioManager.Am, "unitSel"), a => a.isPlaying);
-        Assert.Contains(T("tile_3_3"), GameManager.Gm.curReachabledTiles);
-        Assert.DoesNotContain(Comp.Tile, GameManager.Gm.curReachabledTiles);
+        Assert.Contains(sel, a => a.isPlaying);
+        Assert.Contains(T("tile_2_5"), GameManager.Gm.curReachabledTiles);
 
         Play("key tab");
         Assert.Same(Node, GameManager.Gm.selectedUnit);
+        Assert.DoesNotContain(T("tile_2_5"), GameManager.Gm.curReachabledTiles);
         Play("click " + Comp.Tile.name);
         Assert.Same(Comp, GameManager.Gm.selectedUnit);
         Play("key 3");
@@ -125,7 +128,7 @@ public class LevelTests : GameTest
     {
         NewGameWithCompanion();
         Tile compStart = Comp.Tile;
-        Act("tile_3_0", "Move");
+        Assert.Contains("action menu on tile_3_0: Option_Move", Act("tile_3_0", "Move"));
         Assert.NotSame(compStart, Comp.Tile);
         Assert.True(MapManager.Map.GetTilesDistance(Comp.Tile, Comp.ViewDistance, Node.Tile) > 0);
         Assert.Same(Node.gameObject, Comp.unitDatas.linkTarget);
@@ -191,5 +194,9 @@ public class LevelTests : GameTest
         RootManager.Rm.KeyboardSensitivity = 2f;
         Play("key upArrow");
         Assert.Equal(x + 6f, cam.eulerAngles.x, 3);
+        RootManager.Rm.MouseSensitivity = 2f;
+        Play("drag 10 5");
+        Assert.Equal(y + 9f, cam.eulerAngles.y, 3);
+        Assert.Equal(x + 3f, cam.eulerAngles.x, 3);
     }
 }
