@@ -170,7 +170,7 @@ public static partial class Scenes
     }
 
     // level_00B: the way back, the memory tower with a pair of paths, the entropy tower with its two
-    // sources, the energy source that powers the end-of-game portal, and the transmutation portal.
+    // sources, the energy source, and the transmutation portal; the end-of-game portal needs all three main keys.
     // Each path holds one BLUE tile a step off: moving it puts the path right.
     static void Level00B()
     {
@@ -178,10 +178,11 @@ public static partial class Scenes
         Spawn("level_00A", 0, 2);
         Trigger("step1", 1, 2);
         Portal("B_portal_to_A", "level_00A", 0, 0, false, false);
-        ItemPortal end = Portal("B_portal_end", "", 7, 2, true, true, "mainKeyActiveEnergy");
+        ItemPortal end = Portal("B_portal_end", "", 7, 2, true, true, "mainKeyActiveMemory", "mainKeyActiveEntropy", "mainKeyActiveEnergy");
 
         ItemEntropyTower entropy = Item<ItemEntropyTower>("B_entropy_tower", ItemDatas.ItemType.entropyTower, 3, 0, true).Art(4);
         ((Cinemachine.CinemachineVirtualCamera)Get(entropy, "vCam")).Priority = 0;
+        Unlit(entropy, "pathLight");
         entropy.Set("pathActive", new List<bool> { false, false }).Set("entropyColumn", entropy.GetComponent<Item>()).Set("exitPortal", end);
         Step(2, 1, 1, true);
         Step(4, 1, 1, true);
@@ -196,6 +197,7 @@ public static partial class Scenes
         pair.siblingArr[1] = MemoryPath("B_memory_path_1", 4, 4, memory);
         ((Cinemachine.CinemachineVirtualCamera)Get(memory, "vCam")).Priority = 0;
         memory.Set("siblingList", new List<PairSibling> { pair }).Set("exitPortal", end);
+        Unlit(memory, "lights", "pathLight");
 
         Step(7, 4, 1, true);
         ItemEnergySource energy = Item<ItemEnergySource>("B_energy_source", ItemDatas.ItemType.energysource, 7, 5, true);
@@ -208,6 +210,14 @@ public static partial class Scenes
         Blueprint("B_plugin_repair", ItemBlueprint.BlueprintType.repair, 5, 3);
         Blueprint("B_upgrade_energy", ItemBlueprint.BlueprintType.energy, 0, 5);
         LevelUnit("unit_errand_B1", "errand", Unit.UnitFaction.neutral, Unit.UnitType.errand, 2, 2, 2);
+    }
+
+    // A tower starts unlit: its lights off but the rotating "off" light.
+    static void Unlit(Component tower, params string[] lists)
+    {
+        ((GameObject)Get(tower, "topLight")).SetActive(false);
+        ((GameObject)Get(tower, "rotatingLightOn")).SetActive(false);
+        foreach (string l in lists) ((List<GameObject>)Get(tower, l)).ForEach(g => g.SetActive(false));
     }
 
     static void EntropySource(string id, int pathId, int c, int r, List<Tile> path, ItemEntropyTower tower)

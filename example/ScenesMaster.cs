@@ -184,6 +184,7 @@ public static partial class Scenes
             item.delBtn = RemoveButton("DelBtn", go.transform, item, "Del");
             item.comfirmDelBtn = RemoveButton("ConfirmDelBtn", go.transform, item, "Confirm");
             RemoveButton("AbordBtn", item.comfirmDelBtn.transform, item, "Abord");
+            item.comfirmDelBtn.SetActive(false);
         });
     }
 

@@ -104,10 +104,10 @@ public static partial class Scenes
         m.Set("mainCanvas", canvas).Set("mainCanvasScaler", canvas.GetComponent<CanvasScaler>())
             .Set("panVcam", panVcam).Set("uiStarted", true);
         Label("Title", ui, title);
-        Transform menu = Ui("Menu", ui).transform;
-        Button("Restart", menu, restart);
+        Transform menu = Ui("Menu", ui, -600f).transform;
+        Button("Restart", menu, restart).transform.localPosition = new Vector3(0, 50, 0);
         Button("Exit", menu, exit);
-        Button("Quit", menu, quit);
+        Button("Quit", menu, quit).transform.localPosition = new Vector3(0, -50, 0);
         EventSystemObject();
     }
 

@@ -111,8 +111,9 @@ public class GameManager: MonoBehaviour
         spawnCont = GameObject.Find("SpawnCont");
         warpZone = GameObject.Find("WarpZone");
 
-        gameIsPaused = false;
-        gameHasMessageOn = false;
+        // A message box still open from the level left (e.g. "402") keeps its pause and its skip.
+        gameHasMessageOn = DialogboxManager.Dm.messageBoxIsOn;
+        gameIsPaused = gameHasMessageOn;
         // Time scale is restored here so a level never starts frozen when the previous one ended
         // while paused.
         Time.timeScale = 1f;

@@ -119,6 +119,12 @@ public class SaveManager : MonoBehaviour
         MapManager.Map.MapSetup();
         TeamManager.Tm.teamDatas = saveGameData.teamDatas.Clone();
         GameManager.Gm.SetUp();
+        // The title shares the message box's canvas: it waits until the box (the intro) has faded out.
+        if (DialogboxManager.Dm.messageBoxIsOn)
+        {
+            while (DialogboxManager.Dm.messageBoxIsOn) { yield return null; }
+            yield return new WaitForSeconds(0.3f);
+        }
         DialogboxManager.Dm.DisplayTitle(levelName);
     }
 

@@ -129,7 +129,8 @@ public class TeamManager : MonoBehaviour
     void UpdatePluggedUnit(Unit unit)
     {
         unit.SetParam();
-        CanvasManager.Can.UpdateTeamCard(unit.gameObject);
+        // Every card: the other companions' add buttons follow the count of unfitted plugins.
+        CanvasManager.Can.UpdateTeamCardPlugin(true);
         CanvasManager.Can.UpdateConfigPanel();
         GameManager.Gm.UpdateActionAndVisibility();
     }

@@ -70,8 +70,8 @@ public class UnitAI : MonoBehaviour
                     continue;
                 }
 
-                // A blue tile goes one step up when not above the node, else one step down.
-                if (unit.UnitIsNode && team.nodeUpgradeMoveTile > 0 && tile.tileDatas.tileType == Tile.TileType.BLUE && other == null && !tile.blocking)
+                // A blue tile, with what stands on it, goes one step up when not above the node, else one step down.
+                if (unit.UnitIsNode && team.nodeUpgradeMoveTile > 0 && tile.tileDatas.tileType == Tile.TileType.BLUE && !tile.blocking)
                 {
                     int level = Mathf.RoundToInt(tile.tileDatas.Y / MapManager.Map.tileStep);
                     int nodeLevel = Mathf.RoundToInt(unit.Tile.tileDatas.Y / MapManager.Map.tileStep);

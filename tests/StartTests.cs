@@ -67,7 +67,7 @@ public class StartTests : GameTest
     }
 
     // A save that holds a level continues where it was left, without the intro; the game-over
-    // scene's Restart goes back there, Exit to the landing screen, Quit ends the program.
+    // scene's Restart goes back there; the game-ended scene's Exit goes to the landing screen.
     [Fact]
     public void ContinueAndGameOverGoBackToTheLastLevel()
     {
