@@ -97,14 +97,11 @@ public class Session
                 Frames(1);
                 return "";
             case "enter":
-                if (over != null && over != go) Send(over, ExecuteEvents.pointerExitHandler);
-                PointAt(go);
-                Send(go, ExecuteEvents.pointerEnterHandler);
+                Hover(go);
                 Frames(1);
                 return "";
             case "exit":
-                Send(go, ExecuteEvents.pointerExitHandler);
-                if (over == go) PointAt(null);
+                if (over == go) Hover(null); else Send(go, ExecuteEvents.pointerExitHandler);
                 Frames(1);
                 return "";
             case "slide":
@@ -138,8 +135,23 @@ public class Session
         Devices.SetPointerOver(go);
     }
 
-    // As Unity's event system: the nearest object up the hierarchy with a handler gets the event.
-    void Send<T>(GameObject go, ExecuteEvents.EventFunction<T> f) where T : class, IEventSystemHandler
+    // As Unity's event system: exit to the objects the pointer left, enter to those it reached, up to their common parent.
+    void Hover(GameObject go)
+    {
+        GameObject old = over;
+        PointAt(go);
+        for (Transform t = old != null ? old.transform : null; t != null && !Holds(t, go); t = t.parent) Send(t.gameObject, ExecuteEvents.pointerExitHandler, false);
+        for (Transform t = go != null ? go.transform : null; t != null && !Holds(t, old); t = t.parent) Send(t.gameObject, ExecuteEvents.pointerEnterHandler, false);
+    }
+
+    static bool Holds(Transform t, GameObject go)
+    {
+        for (Transform p = go != null ? go.transform : null; p != null; p = p.parent) if (p == t) return true;
+        return false;
+    }
+
+    // As Unity's event system: the nearest object up the hierarchy with a handler gets the event (or the object alone).
+    void Send<T>(GameObject go, ExecuteEvents.EventFunction<T> f, bool up = true) where T : class, IEventSystemHandler
     {
         PointerEventData e = new PointerEventData(EventSystem.current)
         {
@@ -148,7 +160,7 @@ public class Session
             pointerEnter = over,
             pointerPress = pressed
         };
-        ExecuteEvents.ExecuteHierarchy(go, e, f);
+        if (up) ExecuteEvents.ExecuteHierarchy(go, e, f); else ExecuteEvents.Execute(go, e, f);
     }
 
     // An object by name, or by a path of names or child indexes ("TeamCards/#0/Slot0/AddButton").

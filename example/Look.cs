@@ -83,11 +83,11 @@ public static class Look
     {
         GameManager gm = GameManager.Gm;
         DialogboxManager dm = DialogboxManager.Dm;
-        if (CanvasManager.Can != null) s.Append("panel: ").Append(CanvasManager.Can.currentPanelType).Append('\n');
+        if (CanvasManager.Can != null) s.Append("panel: ").Append(CanvasManager.Can.currentPanelType).Append(CanvasManager.Can.helpBoard.activeSelf ? " (help board)" : "").Append('\n');
         s.Append("paused: ").Append(gm.gameIsPaused).Append('\n');
         if (dm != null)
         {
-            s.Append("title: ").Append(dm.lastLevelTitle).Append('\n');
+            if (((Text)Wire.Get(dm, "titleboxtext")).gameObject.activeInHierarchy) s.Append("title: ").Append(Text(dm, "titleboxtext")).Append('\n');
             if (CanvasManager.Can != null && CanvasManager.Can.currentPanelType == CanvasManager.PanelType.Log)
                 s.Append("logs: ").Append(Text(dm, "logsboxText")).Append('\n');
             if (dm.messageBoxIsOn) s.Append("message: ").Append(Text(dm, "messageboxText")).Append(" [").Append(Text(dm, "closeAlertText")).Append("]\n");

@@ -82,10 +82,14 @@ public class Item : MonoBehaviour {
     }
 
     public void SetRenderState(bool visible) {
-        // Picked-up items (keys, blueprints, cells) stay hidden once used.
+        // Picked-up items (keys, blueprints, cells) stay hidden once used; an opened door stays open.
         bool pickedUp = itemDatas.isUsed && (itemDatas.itemType == ItemDatas.ItemType.key || itemDatas.itemType == ItemDatas.ItemType.blueprint || itemDatas.itemType == ItemDatas.ItemType.cell);
         foreach (GameObject obj in renderObjs) {
             obj.SetActive(visible && !pickedUp);
+        }
+        ItemDoor door = GetComponent<ItemDoor>();
+        if (door != null && itemDatas.isUsed) {
+            door.ActiveStateAnim();
         }
     }
 }

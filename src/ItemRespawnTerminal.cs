@@ -48,9 +48,9 @@ public class ItemRespawnTerminal : MonoBehaviour {
             }
             if (ud != null) {
                 // Energy and the cell are spent only when a unit was actually found.
+                TeamManager.Tm.teamDatas.cells--;
                 GameManager.Gm.selectedUnit.ConsumeEnergy(UnitAction.ActionType.Respawn);
                 itemRespawnCapsule.SpawnUnitEffect();
-                TeamManager.Tm.teamDatas.cells--;
                 GameObject goUnit = Instantiate(GameManager.Gm.prefab_unit, itemRespawnCapsule.thisItem.tile.transform.position, Quaternion.identity);
                 goUnit.transform.SetParent(GameObject.Find("UnitsCont").transform);
                 goUnit.SetActive(true);

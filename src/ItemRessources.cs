@@ -107,6 +107,7 @@ public class ItemRessources : MonoBehaviour {
         rf_em.rateOverTime = energyAmount * (1.0f - eaPower) / 4;
         if (energyAmount == 0) {
             if (collecting == true) {
+                DialogboxManager.Dm.AddMessageStack(new string[] {"304"});
                 StopCollect();
             }
         } else {

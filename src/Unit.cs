@@ -198,7 +198,8 @@ public class Unit : MonoBehaviour
                     structureBase += 1;
                     break;
                 case ItemBlueprint.BlueprintType.protect:
-                    DefenseStrengthBase += 2f;
+                    // Enough for the neighbours' share (a third of it, rounded up) to grow too.
+                    DefenseStrengthBase += 3f;
                     break;
                 case ItemBlueprint.BlueprintType.gather:
                     GatherStrength += 1f;

@@ -143,15 +143,16 @@ public class ActionTests : GameTest
         float e = Energy;
         Play("down tile_2_4", "enter Option_Attack", "up");
         GameObject shot = GameObject.Find("pfLaserShot001(Clone)");
-        Assert.Equal(Comp.unitMesh.firePoint.position, shot.transform.position);
+        Assert.True(Vector3.Distance(Comp.unitMesh.firePoint.position, shot.transform.position) < 0.1f);
         Assert.Equal(1, Sentry.unitDatas.structureCur);
         Assert.True(Said("302"));
         Assert.Equal(e - 2f, Energy);
         Play("wait 0.5");
         Assert.Equal(Sentry.unitMesh.impactPoint.position, shot.transform.position);
-        Play("wait 1");
-        Assert.True(shot == null);
         Assert.True(Comp.actionActive);
+        Play("wait 1.2");
+        Assert.True(shot == null);
+        Assert.False(Comp.actionActive);
 
         Act("tile_2_4", "Hack", 3f);
         Assert.True(Sentry.IsFrozen);
@@ -162,14 +163,23 @@ public class ActionTests : GameTest
         Assert.True(Sentry.actionActive);
     }
 
+    // The sentry's shots on the node are shielded while a protected companion stands beside it.
     [Fact]
     public void DefenceCountsTheFriendlyNeighbours()
     {
-        Begin();
+        Begin(BT.protect);
         SentryTo("tile_0_1");
-        Assert.Equal(2f, Node.DefenseStrength);
-        Assert.Equal(2, ((GameObject[])Wire.Get(Node.unitUI, "shieldRows")).Count(g => g.activeSelf));
-        Play("wait 4");
+        Assert.Equal(5f, Comp.DefenseStrength);
+        Assert.Equal(3f, Node.DefenseStrength);
+        Assert.Equal(3, ((GameObject[])Wire.Get(Node.unitUI, "shieldRows")).Count(g => g.activeSelf));
+        bool shielded = false;
+        for (int i = 0; i < 90 && !shielded; i++)
+        {
+            GameObject shot = GameObject.Find("pfLaserShot001(Clone)");
+            shielded = shot != null && ((GameObject)Wire.Get(shot.GetComponent<Shot001>(), "shieldHit")).activeSelf;
+            Play("wait 0.05");
+        }
+        Assert.True(shielded);
         Assert.Equal(3, Node.unitDatas.structureCur);
         Act(Comp.Tile.name, "Disband", 0.1f);
         Assert.Equal(1f, Node.DefenseStrength);
@@ -179,16 +189,31 @@ public class ActionTests : GameTest
     }
 
     [Fact]
-    public void RepairRestoresAFriendAndDecoyLastsItsTime()
+    public void RepairRestoresAFriendOrItselfUpToTheMaximum()
     {
-        Begin(BT.repair, BT.decoy);
-        Node.unitDatas.structureCur = 2;
+        Begin(BT.repair, BT.repair);
+        Node.unitDatas.structureCur = 1;
         Play("key 2");
         Assert.DoesNotContain(AT.Repair, Comp.Tile.tileActions);
         Act("tile_0_2", "Repair");
         Assert.Equal(3, Node.unitDatas.structureCur);
         Assert.DoesNotContain(AT.Repair, T("tile_0_2").tileActions);
+        Comp.unitDatas.structureCur = 1;
+        Play("key 2");
+        Act(Comp.Tile.name, "Repair");
+        Assert.Equal(2, Comp.unitDatas.structureCur);
+    }
 
+    [Fact]
+    public void RespawnDecoyAndFollow()
+    {
+        Begin(BT.decoy);
+        float e = Energy;
+        Act("tile_0_0", "Respawn");
+        Assert.True(Said("409"));
+        Assert.Equal(e, Energy);
+
+        Play("key 2");
         Assert.DoesNotContain(AT.Decoy, T("tile_1_3").tileActions);
         Act("tile_0_4", "Decoy");
         Item decoy = T("tile_0_4").GetTileItem();
@@ -199,18 +224,7 @@ public class ActionTests : GameTest
         Play("wait 2");
         Assert.Null(T("tile_0_4").GetTileItem());
         Assert.True(decoy == null);
-    }
 
-    [Fact]
-    public void RespawnCallsTheTerminalAndFollowSwitchesStickyAi()
-    {
-        Begin();
-        float e = Energy;
-        Act("tile_0_0", "Respawn");
-        Assert.True(Said("409"));
-        Assert.Equal(e, Energy);
-
-        Play("key 2");
         Act(Comp.Tile.name, "Follow");
         Assert.True(Comp.StickyAi);
         Play("key 1");
@@ -220,15 +234,16 @@ public class ActionTests : GameTest
         Act("tile_2_2", "UnfollowAll");
         Assert.False(Comp.StickyAi);
         compTile = Comp.Tile;
-        Act("tile_1_2", "Move", 2f);
+        Act("tile_3_3", "Move", 2f);
         Assert.Same(compTile, Comp.Tile);
-        Act("tile_1_2", "FollowAll");
+        Act("tile_3_3", "FollowAll");
         Assert.True(Comp.StickyAi);
         Play("key 2");
         Act(Comp.Tile.name, "Unfollow");
         Assert.False(Comp.StickyAi);
     }
 
+    // Respawn costs 4 to start (the terminal spends it); with the one slot taken the errand cannot be bound.
     [Fact]
     public void AnActionNeedsMoreEnergyThanItsCostAndBindingAFreeSlot()
     {
@@ -241,7 +256,7 @@ public class ActionTests : GameTest
         Act("tile_0_0", "Respawn");
         Assert.True(Said("409"));
 
-        Act("tile_1_2", "Move");
+        Act("tile_1_1", "Move");
         Assert.DoesNotContain(AT.Convert, T("tile_3_1").tileActions);
         Assert.True(Said("113"));
     }

@@ -57,8 +57,9 @@ public class ItemTests : GameTest
         Assert.Equal(ItemBlueprint.BlueprintType.attack, Assert.Single(TeamManager.Tm.teamDatas.collectedPlugins).type);
         Assert.False(Shown(I("A_plugin_attack")));
 
+        GameManager.Gm.triggerCont.GetComponentInChildren<EventTrigger>().label = "step9";
         Move("tile_1_2");
-        Assert.DoesNotContain("limitation", Read());
+        Assert.DoesNotContain("end of transmission", Read());
         Assert.Single(TeamManager.Tm.teamDatas.collectedPlugins);
     }
 
@@ -146,6 +147,7 @@ public class ItemTests : GameTest
         Assert.Equal(Unit.UnitFaction.neutral, u.unitDatas.unitFaction);
         Assert.Equal(Unit.UnitType.errand, u.unitDatas.unitType);
         Assert.Equal(0, TeamManager.Tm.teamDatas.cells);
+        Assert.Equal("0", ((UnityEngine.UI.Text)Wire.Get(CanvasManager.Can.uiRessourcesStats, "cText")).text);
         Assert.Equal(16f, TeamManager.Tm.EnergyCur);
         Assert.Empty(SaveManager.Sm.curSavedLevel.levelUnitsLost);
     }
@@ -210,6 +212,13 @@ public class ItemTests : GameTest
         Assert.True(errand.isSelected);
         Assert.False(door.isSelected);
         Assert.Equal(ScanCard.ScanStatus.Purple, errand.scanStatus);
+
+        ScanCard sentry = UnitsManager.Um.unitListGlobal["unit_sentry_A1"].scanCard;
+        Play("exit tile_3_1", "enter tile_9_5", "wait 1");
+        Assert.False(sentry.isDisplayed);
+        Assert.Equal(ScanCard.ScanStatus.Default, sentry.scanStatus);
+        CanvasManager.Can.DisplayUnitScanCard(sentry.unit, true);
+        Assert.Equal(ScanCard.ScanStatus.Red, sentry.scanStatus);
     }
 
     [Fact]
@@ -229,6 +238,7 @@ public class ItemTests : GameTest
         Assert.True(Shown(I("A_plugin_attack")));
         Assert.True(I("A_door").itemDatas.isUsed);
         Assert.False(T("tile_5_2").blocking);
+        Assert.Equal(-2f, ((Transform)Wire.Get(I("A_door").GetComponent<ItemDoor>(), "doorTransform")).localPosition.y);
         Assert.True(T("tile_4_2").tileDatas.doorPathActive);
     }
 }

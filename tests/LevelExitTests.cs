@@ -11,10 +11,23 @@ public class LevelExitTests : GameTest
     static bool Key(string k) { return SaveManager.Sm.GetGlobalDataItem("mainKeyActive" + k).isActive; }
     static bool On(object c, string field) { return ((GameObject)Wire.Get(c, field)).activeSelf; }
 
-    // A save that continues in level_00B, come from level_00A, with these companions.
-    void StartInB(params string[] comps)
+    // A save that continues in level_00B, come from level_00A, with these companions; a saved level_00B
+    // whose puzzles named in solved (m memory, e entropy, n energy) stand solved.
+    void StartInB(string solved, params string[] comps)
     {
         SaveGameData s = SaveManager.Sm.saveGameData;
+        if (solved != "")
+        {
+            SaveLevel b = new SaveLevel { levelName = "level_00B" };
+            foreach (string t in new[] { "e210", "e410", "m241", "n740" })
+            {
+                int c = t[1] - '0', r = t[2] - '0';
+                if (solved.Contains(t[0]))
+                    b.levelTiles.Add(new TileDatas { tileId = "tile_" + c + "_" + r, X = 1.5f * c, Y = 0.5f * (t[3] - '0'), Z = 1.8f * r + 0.9f * (c % 2), tileType = Tile.TileType.BLUE });
+            }
+            s.savedLevels.Add(b);
+            s.globalDatas.Add(new GlobalDataItem { key = "mainKeyActiveMemory", isActive = solved.Contains('m') });
+        }
         s.saveName = "explorer";
         s.lastActiveLevel = "level_00B";
         s.previousLevel = "level_00A";
@@ -29,18 +42,19 @@ public class LevelExitTests : GameTest
         Play("wait 1");
     }
 
+    // Selects the unit, acts on the tile and returns the screen once it is done; messages are then read.
     string Act(string tile, string option, string unit = "unit_node")
     {
-        Play("click " + U(unit).Tile.name);
-        string s = Play("down " + tile, "enter Option_" + option, "up", "wait 2.5");
+        string s = Play("click " + U(unit).Tile.name, "down " + tile, "enter Option_" + option, "up", "wait 2.5", "look");
         SkipMessages();
-        return s + Play("wait 0.5", "look");
+        Play("wait 1");
+        return s;
     }
 
     [Fact]
     public void PortalTakesCompanionsFirstThenTheNodeLeavingTheRestBehind()
     {
-        StartInB("comp_1", "comp_2");
+        StartInB("", "comp_1", "comp_2");
         Unit c1 = U("comp_1"), c2 = U("comp_2");
         Assert.Contains("a companion has exit the area", Act("tile_0_0", "Move", "comp_1"));
         Assert.True(c1.isOutOfLevel);
@@ -81,13 +95,12 @@ public class LevelExitTests : GameTest
     [Fact]
     public void ALevelEnteredAgainKeepsItsStateAndContinueGoesThere()
     {
-        StartInB("comp_1");
+        StartInB("", "comp_1");
         Act("tile_2_2", "Convert");
         Act("tile_2_1", "Movetile");
         Act("tile_0_4", "Move");
         Act("tile_0_1", "Move");
-        Play("down tile_0_0", "enter Option_Move", "up", "wait 2.5");
-        Assert.Contains("area left leaving companions behind", Play("look"));
+        Assert.Contains("area left leaving companions behind", Act("tile_0_0", "Move"));
         Assert.Equal(2, SaveManager.Sm.curSavedLevel.levelUnitsLost.Count);
         Play("wait 6");
         SkipMessages();
@@ -113,29 +126,28 @@ public class LevelExitTests : GameTest
     }
 
     [Fact]
-    public void MemoryTowerLightsWhileItsPathsStandLevel()
+    public void MemoryTowerLightsWhileItsPathsStandLevelAndOpensTheEndPortal()
     {
-        StartInB();
+        StartInB("en");
         ItemMemoryTower tower = I("B_memory_tower").GetComponent<ItemMemoryTower>();
         ItemPortal end = I("B_portal_end").GetComponent<ItemPortal>();
-        Assert.False(Key("Memory"));
+        Assert.False(Key("Memory") || end.IsOperational);
         Act("tile_2_4", "Movetile");
         Assert.Equal(0.5f, T("tile_2_4").tileDatas.Y);
-        Assert.True(Key("Memory"));
+        Assert.True(Key("Memory") && end.IsOperational);
         Assert.True(On(tower, "rotatingLightOn") && On(tower, "topLight") && !On(tower, "rotatingLightOff"));
         Assert.True(I("B_memory_path_0").itemDatas.isUsed && I("B_memory_path_1").itemDatas.isUsed);
-        Assert.False(end.IsOperational);
 
         Act("tile_2_4", "Movetile");
         Assert.Equal(0f, T("tile_2_4").tileDatas.Y);
-        Assert.False(Key("Memory"));
+        Assert.False(Key("Memory") || end.IsOperational);
         Assert.True(!On(tower, "rotatingLightOn") && !On(tower, "topLight") && On(tower, "rotatingLightOff"));
     }
 
     [Fact]
     public void EntropyTowerLightsOnExactlyTwoActivePaths()
     {
-        StartInB();
+        StartInB("");
         ItemEntropyTower tower = I("B_entropy_tower").GetComponent<ItemEntropyTower>();
         List<GameObject> lights = (List<GameObject>)Wire.Get(tower, "pathLight");
         Act("tile_2_1", "Movetile");
@@ -152,5 +164,60 @@ public class LevelExitTests : GameTest
         Assert.False(I("B_entropy_source_1").itemDatas.isOperational);
         Assert.False(Key("Entropy") || On(tower, "topLight") || I("B_entropy_tower").itemDatas.isUsed);
         Assert.True(lights[0].activeSelf && !lights[2].activeSelf);
+    }
+
+    [Fact]
+    public void EnergySourceOpensTheEndPortalThatRefusesTheNodeWhileCompanionsRemain()
+    {
+        StartInB("me", "comp_1");
+        ItemPortal end = I("B_portal_end").GetComponent<ItemPortal>();
+        Assert.True(Key("Memory") && Key("Entropy") && !Key("Energy") && !end.IsOperational);
+        Act("tile_3_2", "Move");
+        Act("tile_6_2", "Move");
+        string s = Act("tile_7_2", "Move");
+        Assert.DoesNotContain("exit the area", s);
+        Assert.False(U("unit_node").isOutOfLevel);
+
+        Act("tile_7_4", "Movetile");
+        Assert.True(Key("Energy") && I("B_energy_source").itemDatas.isOperational && end.IsOperational);
+        Act("tile_7_1", "Move");
+        Assert.Contains("node cannot leave the area before all companions", Act("tile_7_2", "Move"));
+        Act("tile_6_2", "Move");
+        Assert.Contains("a companion has exit the area", Act("tile_7_2", "Move", "comp_1"));
+        Assert.Contains("all companions must be freed or released", Act("tile_7_2", "Move"));
+        Assert.Contains("scenes: GameMaster, level_00B", Play("wait 3", "look"));
+        Assert.False(U("unit_node").isOutOfLevel);
+
+        Act("tile_6_2", "Move");
+        Act("tile_7_4", "Movetile");
+        Assert.False(Key("Energy") || I("B_energy_source").itemDatas.isOperational || end.IsOperational);
+    }
+
+    [Fact]
+    public void TransmutationReleasesTheCompanionThenTheEndPortalEndsTheGame()
+    {
+        TeamDatas team = SaveManager.Sm.saveGameData.teamDatas;
+        team.collectedPlugins.Add(new PluginCollectedItem(ItemBlueprint.BlueprintType.repair, "comp_1"));
+        StartInB("men", "comp_1");
+        Unit c = U("comp_1");
+        c.unitDatas.pluginsActive[0] = ItemBlueprint.BlueprintType.repair;
+        Act("tile_3_2", "Move");
+        Act("tile_6_2", "Move");
+        Act("tile_5_0", "Move", "comp_1");
+        Play("click tile_5_0", "down tile_6_0", "enter Option_Move", "up", "wait 1.5", "look");
+        Assert.True(On(I("B_transmutation_portal").GetComponent<ItemTransmutationPortal>(), "transmutEffect"));
+        Assert.Contains("you released a companion from his vessel", Play("wait 1", "look"));
+        SkipMessages();
+        Assert.Contains("a companion has been released", Play("wait 1", "look"));
+        Assert.True(c.isOutOfLevel);
+        Assert.Same(GameManager.Gm.companionsStasis.transform, c.transform.parent);
+        Assert.Contains(c, GameManager.Gm.companionsStasis.unitsInStasis);
+        Assert.False(UnitsManager.Um.unitListGlobal.ContainsKey("comp_1") || TeamManager.Tm.unitDictPlayer.ContainsKey("comp_1"));
+        Assert.Null(T("tile_6_0").UnitId);
+        Assert.Equal(ItemBlueprint.BlueprintType.none, c.unitDatas.pluginsActive[0]);
+        Assert.Null(Assert.Single(TeamManager.Tm.teamDatas.collectedPlugins).unitId);
+
+        Act("tile_7_2", "Move");
+        Assert.Contains("scenes: gameended", Play("wait 2", "look"));
     }
 }

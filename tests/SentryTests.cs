@@ -27,14 +27,14 @@ public class SentryTests : GameTest
         Sentry.transform.position = T(tile).transform.position;
     }
 
-    // A new game whose save then holds a companion (on tile_0_3, beside the node) with these plugins.
-    void Begin(params BT[] plugins)
+    // A new game whose save then holds a companion (on tile_0_3, beside the node) with this plugin.
+    void Begin(BT plugin)
     {
         NewGame();
         TeamDatas team = SaveManager.Sm.saveGameData.teamDatas;
         team.companionSlots = 1;
-        team.unitsDatas.Add(new UnitDatas { unitId = "unit_comp", unitName = "comp", unitFaction = Unit.UnitFaction.player, unitType = Unit.UnitType.companion, pluginsActive = new[] { plugins[0], BT.none } });
-        team.collectedPlugins.Add(new PluginCollectedItem(plugins[0], "unit_comp"));
+        team.unitsDatas.Add(new UnitDatas { unitId = "unit_comp", unitName = "comp", unitFaction = Unit.UnitFaction.player, unitType = Unit.UnitType.companion, pluginsActive = new[] { plugin, BT.none } });
+        if (plugin != BT.none) team.collectedPlugins.Add(new PluginCollectedItem(plugin, "unit_comp"));
         Play("key escape", "click Restart", "wait 5");
         SkipMessages();
         Play("wait 1");
@@ -94,17 +94,13 @@ public class SentryTests : GameTest
         Assert.Equal(2, Hp(Comp));
     }
 
+    // The companion's attack (3) beats the sentry's defence (2): two hits destroy it.
     [Fact]
-    public void DisruptHitsAndLossOfCompanionAndSentry()
+    public void ShotsDestroyTheSentryAndALostCompanionLeavesTheTeam()
     {
         Begin(BT.attack);
         RootManager.Rm.debugNonAggressiveMode = true;
         SentryTo("tile_2_4");
-        Play("wait 0.5");
-        GameManager.Gm.ResolveDisrupt(Sentry, Comp);
-        Assert.True(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_comp"));
-
-        // the companion's attack (3) beats the sentry's defence (2): two hits destroy it
         Play("key 2");
         Act("tile_2_4", "Attack");
         Assert.Equal(1, Hp(Sentry));
@@ -129,46 +125,53 @@ public class SentryTests : GameTest
         Assert.Null(TeamManager.Tm.teamDatas.collectedPlugins[0].unitId);
         Assert.Contains(SaveManager.Sm.curSavedLevel.levelUnitsLost, d => d.unitId == "unit_comp" && d.unitFaction == Unit.UnitFaction.ally);
         Assert.Equal(1f, Node.DefenseStrength);
+        Assert.Single((GameObject[])Wire.Get(Node.unitUI, "shieldRows"), g => g.activeSelf);
+        Assert.Same(Node, GameManager.Gm.selectedUnit);
     }
 
+    // Two tiles from the node the companion still holds; at three, alone, a disrupt frees it and its plugin.
     [Fact]
     public void ALoneCompanionIsDisruptedBackToAFreeVessel()
     {
-        Begin(BT.protect);
+        Begin(BT.repair);
         RootManager.Rm.debugNonAggressiveMode = true;
         SentryTo("tile_2_4");
-        Play("wait 0.5");
-        Assert.Equal(4f, Comp.DefenseStrength);
-        TeamManager.Tm.UnplugUnit("unit_comp", BT.protect, 0);
-        GameManager.Gm.UpdateUnitsRelations();
+        Play("key 2");
+        Walk("tile_0_4");
+        Assert.Equal(2f, Comp.DefenseStrength);
         GameManager.Gm.ResolveDisrupt(Sentry, Comp);
         Assert.True(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_comp"));
 
-        Comp.Tile = T("tile_0_5");
-        GameManager.Gm.UpdateUnitsRelations();
+        Walk("tile_0_5");
         Assert.Equal(1f, Comp.DefenseStrength);
         GameManager.Gm.ResolveDisrupt(Sentry, Comp);
         Assert.False(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_comp"));
         Assert.Equal(Unit.UnitFaction.neutral, Comp.unitDatas.unitFaction);
+        Assert.Null(TeamManager.Tm.teamDatas.collectedPlugins[0].unitId);
+        Assert.Same(Node, GameManager.Gm.selectedUnit);
         Assert.True(Said("310"));
     }
 
+    // Hacked (20 s), then paused through the menu, then in non-aggressive mode, the sentry spares the lone node.
     [Fact]
     public void FreezePauseAndNonAggressiveModeHoldTheSentry()
     {
-        NewGame();
-        SentryTo("tile_2_2");
-        Sentry.FreezeUnit(3f);
-        Play("wait 2.5");
+        Begin(BT.hack);
+        SentryTo("tile_2_4");
+        Play("key 2");
+        Act("tile_2_4", "Hack");
+        Assert.True(Sentry.IsFrozen);
+        Play("key 1");
+        Act("tile_0_3", "Disband");
+        Play("wait 18");
         Assert.Equal(3, Hp(Node));
-        Play("wait 1");
+        Play("wait 3");
         Assert.Equal(2, Hp(Node));
 
         Play("key escape", "wait 5");
         Assert.True(GameManager.Gm.gameIsPaused);
         Assert.Equal(2, Hp(Node));
-        Play("key escape", "wait 3");
-        Assert.False(GameManager.Gm.gameIsPaused);
+        Play("key escape", "wait 2.5");
         Assert.Equal(1, Hp(Node));
 
         RootManager.Rm.debugNonAggressiveMode = true;
@@ -176,7 +179,7 @@ public class SentryTests : GameTest
         Assert.Equal(1, Hp(Node));
     }
 
-    // A decoy draws the sentry off its base; once it goes the sentry walks back.
+    // A decoy draws the sentry off its base; once it goes and no one is in view, the sentry walks back.
     [Fact]
     public void SentryFollowsADecoyThenGoesBackToItsBase()
     {
@@ -185,10 +188,18 @@ public class SentryTests : GameTest
         Play("wait 2");
         Assert.Same(T("tile_4_4"), Sentry.Tile);
         Play("key 2");
-        Act("tile_2_5", "Decoy");
-        Assert.Equal(new List<string> { "tile_2_5" }, Sentry.unitDatas.attractionTiles);
+        Act("tile_2_4", "Decoy");
+        Assert.Equal(new List<string> { "tile_2_4" }, Sentry.unitDatas.attractionTiles);
         Play("wait 3");
-        Assert.NotSame(T("tile_4_4"), Sentry.Tile);
-        Assert.Equal("tile_2_5", Sentry.unitDatas.targetTile);
+        Assert.Same(T("tile_2_4"), Sentry.Tile);
+        Play("wait 23");
+        Assert.Empty(Sentry.unitDatas.attractionTiles);
+        Assert.Null(T("tile_2_4").GetTileItem());
+        Play("key 1");
+        Walk("tile_0_1");
+        Play("key 2");
+        Walk("tile_1_0");
+        Play("wait 4");
+        Assert.Same(T("tile_4_4"), Sentry.Tile);
     }
 }
