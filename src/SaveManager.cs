@@ -119,6 +119,14 @@ public class SaveManager : MonoBehaviour
         MapManager.Map.MapSetup();
         TeamManager.Tm.teamDatas = saveGameData.teamDatas.Clone();
         GameManager.Gm.SetUp();
+        // A memory tower takes up the state of its paths again, as the sources do in SetUp.
+        foreach (Item item in GameManager.Gm.itemList.Values)
+        {
+            if (item.itemDatas.itemType == ItemDatas.ItemType.memoryTower)
+            {
+                item.GetComponent<ItemMemoryTower>().CheckSymetry();
+            }
+        }
         // The title shares the message box's canvas: it waits until the box (the intro) has faded out.
         if (DialogboxManager.Dm.messageBoxIsOn)
         {

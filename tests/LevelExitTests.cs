@@ -128,20 +128,19 @@ public class LevelExitTests : GameTest
     [Fact]
     public void MemoryTowerLightsWhileItsPathsStandLevelAndOpensTheEndPortal()
     {
-        StartInB("en");
+        StartInB("men");
         ItemMemoryTower tower = I("B_memory_tower").GetComponent<ItemMemoryTower>();
         ItemPortal end = I("B_portal_end").GetComponent<ItemPortal>();
-        Assert.False(Key("Memory") || end.IsOperational);
-        Act("tile_2_4", "Movetile");
-        Assert.Equal(0.5f, T("tile_2_4").tileDatas.Y);
-        Assert.True(Key("Memory") && end.IsOperational);
-        Assert.True(On(tower, "rotatingLightOn") && On(tower, "topLight") && !On(tower, "rotatingLightOff"));
+        for (int i = 0; i < 3; i++)
+        {
+            bool level = i != 1;
+            if (i > 0) Act("tile_2_4", "Movetile");
+            Assert.Equal(level ? 0.5f : 0f, T("tile_2_4").tileDatas.Y);
+            Assert.Equal(level, Key("Memory"));
+            Assert.Equal(level, end.IsOperational);
+            Assert.Equal(level, On(tower, "rotatingLightOn") && On(tower, "topLight") && !On(tower, "rotatingLightOff"));
+        }
         Assert.True(I("B_memory_path_0").itemDatas.isUsed && I("B_memory_path_1").itemDatas.isUsed);
-
-        Act("tile_2_4", "Movetile");
-        Assert.Equal(0f, T("tile_2_4").tileDatas.Y);
-        Assert.False(Key("Memory") || end.IsOperational);
-        Assert.True(!On(tower, "rotatingLightOn") && !On(tower, "topLight") && On(tower, "rotatingLightOff"));
     }
 
     [Fact]
