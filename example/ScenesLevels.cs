@@ -209,6 +209,8 @@ public static partial class Scenes
         Item("B_cell", ItemDatas.ItemType.cell, 1, 4);
         Blueprint("B_plugin_repair", ItemBlueprint.BlueprintType.repair, 5, 3);
         Blueprint("B_upgrade_energy", ItemBlueprint.BlueprintType.energy, 0, 5);
+        Blueprint("B_upgrade_slot", ItemBlueprint.BlueprintType.slot, 5, 5);
+        Blueprint("B_upgrade_structure", ItemBlueprint.BlueprintType.structure, 6, 5);
         LevelUnit("unit_errand_B1", "errand", Unit.UnitFaction.neutral, Unit.UnitType.errand, 2, 2, 2);
     }
 
