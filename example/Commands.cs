@@ -90,7 +90,8 @@ public class Session
                 Frames(1);
                 return "";
             case "up":
-                GameObject target = over != null ? over : pressed;
+                // As Unity: the release goes to the object that got the press.
+                GameObject target = pressed != null ? pressed : over;
                 Devices.SetMouseButton("leftButton", false);
                 if (target != null) Send(target, ExecuteEvents.pointerUpHandler);
                 pressed = null;

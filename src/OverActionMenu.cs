@@ -128,7 +128,7 @@ public class OverActionMenu : MonoBehaviour {
 	}
 
 	// Pointer events of one option object of the menu.
-	public class OptionPointer : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerUpHandler {
+	public class OptionPointer : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler {
 		private OverActionMenu menu;
 		private ActionOption option;
 
@@ -147,10 +147,6 @@ public class OverActionMenu : MonoBehaviour {
 				menu.overOption = null;
 			}
 			transform.DOScale (1f, 0.1f);
-		}
-
-		public void OnPointerUp (PointerEventData eventData) {
-			menu.ReleaseMenu ();
 		}
 	}
 }
