@@ -301,8 +301,8 @@ public class CanvasManager : MonoBehaviour
 
         foreach (PluginCollectedItem item in TeamManager.Tm.teamDatas.collectedPlugins)
         {
-            // A plugin fitted on no unit has no unitId (null, or "" once loaded by JsonUtility).
-            if (string.IsNullOrEmpty(item.unitId))
+            // A plugin fitted on no unit has no unitId.
+            if (item.unitId == null)
             {
                 Instantiate(pluginForAssignContPrefab, configPluginsCont).GetComponent<UIPluginForAssignCont>().PluginItem = item;
             }

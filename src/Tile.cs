@@ -12,7 +12,7 @@ public class Tile : MonoBehaviour {
 	public List<Tile> neighbours = new List<Tile> ();
 	public TileInteract tileInteract;
 
-	private string unitId;
+	public string UnitId { get; set; }
 	public string unitIdVirtual;
 	public bool blocking;
 	public Vector3 desiredPosition;
@@ -33,15 +33,6 @@ public class Tile : MonoBehaviour {
 	[SerializeField] private float stepDuration = 0.8f;
 	[SerializeField] private float flattenDuration = 0.4f;
 	private Tweener stepTweener;
-
-	public string UnitId {
-		get {
-			return unitId;
-		}
-		set {
-			unitId = value;
-		}
-	}
 
 	public void InitTile () {
 		tileInteract = GetComponent<TileInteract> ();

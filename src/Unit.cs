@@ -153,7 +153,6 @@ public class Unit : MonoBehaviour
 
     public void SetParam()
     {
-        int structureBase = 2;
         ViewDistance = 3;
         MoveDistance = 3f;
         MoveStrength = MapManager.Map.tileStep;
@@ -194,9 +193,6 @@ public class Unit : MonoBehaviour
                 case ItemBlueprint.BlueprintType.repair:
                     HealStrength += 1f;
                     break;
-                case ItemBlueprint.BlueprintType.structure:
-                    structureBase += 1;
-                    break;
                 case ItemBlueprint.BlueprintType.protect:
                     // Enough for the neighbours' share (a third of it, rounded up) to grow too.
                     DefenseStrengthBase += 3f;
@@ -216,7 +212,7 @@ public class Unit : MonoBehaviour
         // The node's structure only grows with its "109" upgrade.
         if (!UnitIsNode)
         {
-            unitDatas.structureMax = structureBase;
+            unitDatas.structureMax = 2;
         }
         unitDatas.structureCur = Mathf.Min(unitDatas.structureCur, unitDatas.structureMax);
 

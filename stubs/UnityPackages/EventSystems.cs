@@ -28,8 +28,6 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public bool eligibleForClick { get; set; }
     }
 
     public struct RaycastResult
@@ -87,10 +85,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public abstract class BaseInputModule : UIBehaviour
-    {
-        public abstract void Process();
-    }
+    public abstract class BaseInputModule : UIBehaviour { }
 
     // Raycasts answer with what the host reports under the pointer (Devices.SetPointerOver).
     public class EventSystem : UIBehaviour
@@ -143,13 +138,6 @@ namespace UnityEngine.EventSystems
                 if (cg.ignoreParentGroups) break;
             }
             return true;
-        }
-
-        protected virtual void Update()
-        {
-            if (current != this) return;
-            BaseInputModule module = GetComponent<BaseInputModule>();
-            if (module != null && module.isActiveAndEnabled) module.Process();
         }
     }
 }

@@ -206,68 +206,8 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.InputSystem.UI
 {
-    // Sends pointer enter/exit/down/up/click for the left and right buttons as Unity's UI input module does.
-    public class InputSystemUIInputModule : BaseInputModule
-    {
-        [NonSerialized] GameObject hovered;
-        [NonSerialized] GameObject[] pressed = new GameObject[2];
-
-        public override void Process()
-        {
-            EventSystem es = EventSystem.current;
-            Mouse mouse = Mouse.current;
-            var results = new List<RaycastResult>();
-            var data = new PointerEventData(es) { position = mouse.position.ReadValue(), delta = mouse.delta.ReadValue() };
-            es.RaycastAll(data, results);
-            GameObject over = results.Count > 0 ? results[0].gameObject : null;
-            data.pointerCurrentRaycast = results.Count > 0 ? results[0] : default;
-
-            if (over != hovered)
-            {
-                Transform common = CommonRoot(hovered, over);
-                for (Transform t = hovered != null ? hovered.transform : null; t != null && t != common; t = t.parent)
-                    ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerExitHandler);
-                hovered = over;
-                data.pointerEnter = over;
-                for (Transform t = over != null ? over.transform : null; t != null && t != common; t = t.parent)
-                    ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);
-            }
-            data.pointerEnter = hovered;
-
-            ButtonControl[] buttons = { mouse.leftButton, mouse.rightButton };
-            for (int i = 0; i < 2; i++)
-            {
-                data.button = (PointerEventData.InputButton)i;
-                if (buttons[i].wasPressedThisFrame)
-                {
-                    GameObject go = ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.pointerDownHandler);
-                    pressed[i] = go != null ? go : ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
-                }
-                if (buttons[i].wasReleasedThisFrame)
-                {
-                    GameObject press = pressed[i];
-                    pressed[i] = null;
-                    data.pointerPress = press;
-                    ExecuteEvents.Execute(press, data, ExecuteEvents.pointerUpHandler);
-                    GameObject click = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
-                    if (press != null && press == click)
-                    {
-                        data.eligibleForClick = true;
-                        ExecuteEvents.Execute(click, data, ExecuteEvents.pointerClickHandler);
-                    }
-                }
-            }
-        }
-
-        static Transform CommonRoot(GameObject a, GameObject b)
-        {
-            if (a == null || b == null) return null;
-            for (Transform ta = a.transform; ta != null; ta = ta.parent)
-                for (Transform tb = b.transform; tb != null; tb = tb.parent)
-                    if (ta == tb) return ta;
-            return null;
-        }
-    }
+    // Unity's UI input module; here the host sends the pointer events itself.
+    public class InputSystemUIInputModule : EventSystems.BaseInputModule { }
 }
 
 namespace UnityEngine.StandIn
