@@ -84,6 +84,13 @@ public static partial class Scenes
         return b;
     }
 
+    static void Ressource(string id, int c, int r)
+    {
+        ItemRessources res = Item<ItemRessources>(id, ItemDatas.ItemType.ressource, c, r).Art();
+        res.Set("thisItem", res.GetComponent<Item>());
+        res.energyAmount = 20f;
+    }
+
     static ItemPortal Portal(string id, string toLevel, int c, int r, bool last, bool end, params string[] conditions)
     {
         ItemPortal p = Item<ItemPortal>(id, ItemDatas.ItemType.portal, c, r).Art();
@@ -130,8 +137,9 @@ public static partial class Scenes
         return l;
     }
 
-    // level_00A: spawn in the west, the node's upgrades, an errand vessel to bind, a resource point,
-    // a wall with a locked door (key in the west), a sentry off the way to the portal to level_00B in the east.
+    // level_00A: spawn in the west, the node's upgrades and five plugins around tile_1_4, an errand vessel to bind,
+    // a resource point, a wall with a locked door (key in the west), a sentry off the way to the portal to
+    // level_00B in the east, and a resource point within its reach, gathered from tile_6_3 out of its view.
     static void Level00A()
     {
         Grid(10, 6);
@@ -145,10 +153,14 @@ public static partial class Scenes
         Blueprint("A_upgrade_convert", ItemBlueprint.BlueprintType.convert, 1, 3);
         Blueprint("A_upgrade_movetile", ItemBlueprint.BlueprintType.movetile, 3, 4);
         Blueprint("A_plugin_attack", ItemBlueprint.BlueprintType.attack, 2, 0);
+        Blueprint("A_plugin_scout", ItemBlueprint.BlueprintType.scout, 0, 4);
+        Blueprint("A_plugin_protect", ItemBlueprint.BlueprintType.protect, 0, 5);
+        Blueprint("A_plugin_gather", ItemBlueprint.BlueprintType.gather, 1, 5);
+        Blueprint("A_plugin_hack", ItemBlueprint.BlueprintType.hack, 2, 5);
+        Blueprint("A_plugin_decoy", ItemBlueprint.BlueprintType.decoy, 2, 4);
         Item("A_cell", ItemDatas.ItemType.cell, 4, 3);
-        ItemRessources res = Item<ItemRessources>("A_ressource", ItemDatas.ItemType.ressource, 2, 3).Art();
-        res.Set("thisItem", res.GetComponent<Item>());
-        res.energyAmount = 20f;
+        Ressource("A_ressource", 2, 3);
+        Ressource("A_ressource_east", 6, 4);
 
         ItemDoor door = Item<ItemDoor>("A_door", ItemDatas.ItemType.door, 5, 2, true).Art();
         door.thisItem = door.GetComponent<Item>();
@@ -171,7 +183,8 @@ public static partial class Scenes
 
     // level_00B: the way back, the memory tower with a pair of paths, the entropy tower with its two
     // sources, the energy source, and the transmutation portal; the end-of-game portal needs all three main keys.
-    // Each path holds one BLUE tile a step off: moving it puts the path right.
+    // Each path holds one BLUE tile a step off: moving it puts the path right. The swaptile and leveltiles plugins
+    // lie beside tile_1_2.
     static void Level00B()
     {
         Grid(8, 6);
@@ -208,6 +221,8 @@ public static partial class Scenes
         Item<ItemTransmutationPortal>("B_transmutation_portal", ItemDatas.ItemType.transmutationPortal, 6, 0).Art();
         Item("B_cell", ItemDatas.ItemType.cell, 1, 4);
         Blueprint("B_plugin_repair", ItemBlueprint.BlueprintType.repair, 5, 3);
+        Blueprint("B_plugin_swaptile", ItemBlueprint.BlueprintType.swaptile, 0, 3);
+        Blueprint("B_plugin_leveltiles", ItemBlueprint.BlueprintType.leveltiles, 1, 3);
         Blueprint("B_upgrade_energy", ItemBlueprint.BlueprintType.energy, 0, 5);
         Blueprint("B_upgrade_slot", ItemBlueprint.BlueprintType.slot, 5, 5);
         Blueprint("B_upgrade_structure", ItemBlueprint.BlueprintType.structure, 6, 5);
