@@ -36,6 +36,20 @@ public static class Look
             && o.GetComponents<Component>().Any(c => c is IPointerClickHandler && !(c is TileInteract))))
             s.Append("clickable: ").Append(Path(o.transform)).Append(Caption(o)).Append('\n');
 
+        AudioManager am = AudioManager.Am;
+        if (am != null)
+        {
+            s.Append("audio:").Append(Playing(am, "curMusic")).Append(Playing(am, "curAmbiance"));
+            foreach (MonoBehaviour m in new MonoBehaviour[] { MasterManager.Mm, CanvasManager.Can, LandingManager.Lm }.Where(m => m != null))
+            {
+                CanvasGroup g = (CanvasGroup)Wire.Get(m, m is CanvasManager ? "screenFader" : "faderCanvasGroup");
+                if (g.gameObject.activeInHierarchy && g.alpha > 0) s.Append(", fader ").Append(g.name).Append(' ').Append(g.alpha.ToString("0.##"));
+            }
+            PointersManager pm = PointersManager.Pm;
+            if (pm != null) s.Append(", cursor ").Append(pm.currentCursorType).Append(" (neutral ")
+                .Append(((PointerNeutral)Wire.Get(pm, "pointerNeutral")).currentState).Append(", text ").Append(pm.pointerText.currentState).Append(')');
+            s.Append('\n');
+        }
         if (GameManager.Gm != null && scenes.Contains("GameMaster")) Game(s);
         return s.ToString();
     }
@@ -70,8 +84,20 @@ public static class Look
 
     static string Text(object owner, string field)
     {
-        Text t = (Text)Wire.Get(owner, field);
-        return t != null ? t.text.Replace("\n", " / ") : "";
+        object t = Wire.Get(owner, field);
+        return (t is Text x ? x.text : t is TMPro.TMP_Text m ? m.text : "").Replace("\n", " / ");
+    }
+
+    static string Playing(AudioManager am, string field)
+    {
+        AudioSource a = (AudioSource)Wire.Get(am, field);
+        return a != null && a.isPlaying ? " " + a.name : "";
+    }
+
+    // UpdateVisibility puts what is out of view on layers 29 to 31.
+    static string Hidden(Component c)
+    {
+        return c.gameObject.layer > 28 ? " hidden" : "";
     }
 
     static string Where(Tile t)
@@ -102,15 +128,17 @@ public static class Look
             s.Append("action menu on ").Append(menu.menuTile != null ? menu.menuTile.name : "-").Append(": ")
                 .Append(string.Join(" ", menu.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Option_")).Select(t => t.name)))
                 .Append(menu.menuTile != null && menu.menuTile.tileActions.Contains(UnitAction.ActionType.Movetile) ? " (movetile to step " + menu.menuTile.moveTileValue + ")" : "").Append('\n');
-        if (UnitsManager.Um != null)
-            foreach (Unit u in UnitsManager.Um.unitListGlobal.Values.Where(u => u != null))
-            {
-                UnitDatas d = u.unitDatas;
-                s.Append("unit: ").Append(d.unitId).Append(' ').Append(d.unitFaction).Append(' ').Append(d.unitType)
-                    .Append(" structure ").Append(d.structureCur).Append('/').Append(d.structureMax)
-                    .Append(" plugins ").Append(string.Join("+", d.pluginsActive))
-                    .Append(u.isOutOfLevel ? " out" : " on " + Where(u.Tile)).Append('\n');
-            }
+        IEnumerable<Unit> units = UnitsManager.Um != null ? UnitsManager.Um.unitListGlobal.Values.Where(u => u != null) : new Unit[0];
+        foreach (Unit u in units)
+        {
+            UnitDatas d = u.unitDatas;
+            s.Append("unit: ").Append(d.unitId).Append(' ').Append(d.unitFaction).Append(' ').Append(d.unitType)
+                .Append(" structure ").Append(d.structureCur).Append('/').Append(d.structureMax)
+                .Append(" plugins ").Append(string.Join("+", d.pluginsActive))
+                .Append(u.isOutOfLevel ? " out" : " on " + Where(u.Tile)).Append(Hidden(u)).Append('\n');
+        }
+        IEnumerable<string> alert = units.Where(u => u.behaviourImage.color.a > 0).Select(u => u.unitDatas.unitId);
+        if (alert.Any()) s.Append("link alert: ").Append(string.Join(" ", alert)).Append('\n');
         if (TeamManager.Tm != null)
         {
             TeamDatas td = TeamManager.Tm.teamDatas;
@@ -123,6 +151,18 @@ public static class Look
             foreach (Item i in gm.itemList.Values.Where(i => i != null))
                 s.Append("item: ").Append(i.itemDatas.itemId).Append(' ').Append(i.itemDatas.itemType)
                     .Append(i.itemDatas.isUsed ? " used" : "").Append(i.itemDatas.isOperational ? " operational" : "")
-                    .Append(" on ").Append(Where(i.tile)).Append('\n');
+                    .Append(" on ").Append(Where(i.tile)).Append(Hidden(i)).Append('\n');
+        if (CanvasManager.Can != null)
+            foreach (ScanCard c in (List<ScanCard>)Wire.Get(CanvasManager.Can, "displayedScanCards"))
+                s.Append("scan card: ").Append(Text(c, "textLabel")).Append(" | ").Append(Text(c, "textId")).Append(" | ")
+                    .Append(Text(c, "textNote")).Append(" | ").Append(c.scanStatus).Append('\n');
+        CameraManager cam = CameraManager.Cam;
+        if (cam != null)
+        {
+            Vector3 to = (Vector3)Wire.Get(cam, "externalTarget");
+            Unit on = units.FirstOrDefault(u => u.transform.position == to);
+            s.Append("camera: to ").Append(on != null ? on.unitDatas.unitId : to.ToString()).Append(" turn ")
+                .Append(((float)Wire.Get(cam, "axisX")).ToString("0.#")).Append(',').Append(((float)Wire.Get(cam, "axisY")).ToString("0.#")).Append('\n');
+        }
     }
 }
