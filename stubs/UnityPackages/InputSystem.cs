@@ -9,8 +9,6 @@ namespace UnityEngine.InputSystem.Controls
     public abstract class InputControl
     {
         public string name { get; internal set; }
-        public InputDevice device { get; internal set; }
-        public string path { get { return "/" + device.name + "/" + name; } }
     }
 
     public abstract class InputControl<TValue> : InputControl where TValue : struct
@@ -22,26 +20,21 @@ namespace UnityEngine.InputSystem.Controls
     public class ButtonControl : InputControl<float>
     {
         internal bool held, pulse, down;
-        internal int downFrame = int.MinValue, upFrame = int.MinValue;
+        internal int downFrame = int.MinValue;
         public bool isPressed { get { return down; } }
         public bool wasPressedThisFrame { get { return downFrame == StandIn.Devices.frame; } }
-        public bool wasReleasedThisFrame { get { return upFrame == StandIn.Devices.frame; } }
         public override float ReadValue() { return down ? 1f : 0f; }
 
         internal void Advance(int frame)
         {
             bool now = held || pulse;
             if (now && (!down || pulse)) downFrame = frame;
-            if (!now && down) upFrame = frame;
             down = now;
             pulse = false;
         }
     }
 
-    public class KeyControl : ButtonControl
-    {
-        public Key keyCode { get; internal set; }
-    }
+    public class KeyControl : ButtonControl { }
 
     public class Vector2Control : InputControl<Vector2>
     {
@@ -52,13 +45,7 @@ namespace UnityEngine.InputSystem.Controls
 
 namespace UnityEngine.InputSystem
 {
-    public enum Key
-    {
-        None, Space, Enter, Tab, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9, Digit0,
-        LeftShift, RightShift, LeftAlt, RightAlt, LeftCtrl, RightCtrl, Escape, LeftArrow, RightArrow, UpArrow, DownArrow,
-        Backspace, PageDown, PageUp, Home, End, Insert, Delete, NumpadEnter
-    }
+    public enum Key { None, Space, Enter, Tab, C, L, M, Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Escape, LeftArrow, RightArrow, UpArrow, DownArrow }
 
     public abstract class InputDevice
     {
@@ -68,7 +55,6 @@ namespace UnityEngine.InputSystem
         protected T Add<T>(string controlName, T control) where T : InputControl
         {
             control.name = controlName;
-            control.device = this;
             controls[controlName] = control;
             return control;
         }
@@ -96,25 +82,13 @@ namespace UnityEngine.InputSystem
                 if (k == Key.None) continue;
                 string n = k.ToString();
                 n = n.StartsWith("Digit") ? n.Substring(5) : char.ToLowerInvariant(n[0]) + n.Substring(1);
-                keys[k] = Add(n, new KeyControl { keyCode = k });
+                keys[k] = Add(n, new KeyControl());
             }
         }
 
-        public KeyControl this[Key key] { get { return keys[key]; } }
-        public KeyControl spaceKey => keys[Key.Space]; public KeyControl enterKey => keys[Key.Enter]; public KeyControl tabKey => keys[Key.Tab]; public KeyControl escapeKey => keys[Key.Escape];
-        public KeyControl backspaceKey => keys[Key.Backspace]; public KeyControl deleteKey => keys[Key.Delete]; public KeyControl numpadEnterKey => keys[Key.NumpadEnter]; public KeyControl leftArrowKey => keys[Key.LeftArrow];
-        public KeyControl rightArrowKey => keys[Key.RightArrow]; public KeyControl upArrowKey => keys[Key.UpArrow]; public KeyControl downArrowKey => keys[Key.DownArrow]; public KeyControl leftShiftKey => keys[Key.LeftShift];
-        public KeyControl rightShiftKey => keys[Key.RightShift]; public KeyControl leftCtrlKey => keys[Key.LeftCtrl]; public KeyControl rightCtrlKey => keys[Key.RightCtrl]; public KeyControl leftAltKey => keys[Key.LeftAlt];
-        public KeyControl rightAltKey => keys[Key.RightAlt]; public KeyControl digit1Key => keys[Key.Digit1]; public KeyControl digit2Key => keys[Key.Digit2]; public KeyControl digit3Key => keys[Key.Digit3];
-        public KeyControl digit4Key => keys[Key.Digit4]; public KeyControl digit5Key => keys[Key.Digit5]; public KeyControl digit6Key => keys[Key.Digit6]; public KeyControl digit7Key => keys[Key.Digit7];
-        public KeyControl digit8Key => keys[Key.Digit8]; public KeyControl digit9Key => keys[Key.Digit9]; public KeyControl digit0Key => keys[Key.Digit0]; public KeyControl aKey => keys[Key.A];
-        public KeyControl bKey => keys[Key.B]; public KeyControl cKey => keys[Key.C]; public KeyControl dKey => keys[Key.D]; public KeyControl eKey => keys[Key.E];
-        public KeyControl fKey => keys[Key.F]; public KeyControl gKey => keys[Key.G]; public KeyControl hKey => keys[Key.H]; public KeyControl iKey => keys[Key.I];
-        public KeyControl jKey => keys[Key.J]; public KeyControl kKey => keys[Key.K]; public KeyControl lKey => keys[Key.L]; public KeyControl mKey => keys[Key.M];
-        public KeyControl nKey => keys[Key.N]; public KeyControl oKey => keys[Key.O]; public KeyControl pKey => keys[Key.P]; public KeyControl qKey => keys[Key.Q];
-        public KeyControl rKey => keys[Key.R]; public KeyControl sKey => keys[Key.S]; public KeyControl tKey => keys[Key.T]; public KeyControl uKey => keys[Key.U];
-        public KeyControl vKey => keys[Key.V]; public KeyControl wKey => keys[Key.W]; public KeyControl xKey => keys[Key.X]; public KeyControl yKey => keys[Key.Y];
-        public KeyControl zKey => keys[Key.Z];
+        public KeyControl enterKey => keys[Key.Enter];
+        public KeyControl leftArrowKey => keys[Key.LeftArrow]; public KeyControl rightArrowKey => keys[Key.RightArrow];
+        public KeyControl upArrowKey => keys[Key.UpArrow]; public KeyControl downArrowKey => keys[Key.DownArrow];
     }
 
     public class Mouse : InputDevice
@@ -137,47 +111,31 @@ namespace UnityEngine.InputSystem
         public ButtonControl rightButton { get; }
     }
 
-    public enum InputActionType { Value, Button, PassThrough }
-
-    public struct InputBinding
-    {
-        public string path;
-    }
+    public enum InputActionType { Value, Button }
 
     // Bindings are paths such as "<Keyboard>/tab" or "<Mouse>/leftButton".
     public class InputAction
     {
-        readonly List<InputBinding> bindingList = new List<InputBinding>();
+        readonly List<string> bindingList = new List<string>();
+        bool enabled;
 
-        public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null,
-            string interactions = null, string processors = null, string expectedControlType = null)
+        public InputAction(string name, InputActionType type, string binding)
         {
-            this.name = name;
-            this.type = type;
-            if (binding != null) AddBinding(binding);
+            AddBinding(binding);
         }
 
-        public string name { get; }
-        public InputActionType type { get; }
-        public bool enabled { get; private set; }
-
-        public BindingSyntax AddBinding(string path, string interactions = null, string processors = null, string groups = null)
-        {
-            bindingList.Add(new InputBinding { path = path });
-            return new BindingSyntax(this);
-        }
+        public void AddBinding(string path) { bindingList.Add(path); }
 
         public void Enable() { enabled = true; }
-        public void Disable() { enabled = false; }
 
         List<InputControl> controls
         {
             get
             {
                 var list = new List<InputControl>();
-                foreach (InputBinding b in bindingList)
+                foreach (string b in bindingList)
                 {
-                    InputControl c = StandIn.Devices.FindControl(b.path);
+                    InputControl c = StandIn.Devices.FindControl(b);
                     if (c != null) list.Add(c);
                 }
                 return list;
@@ -193,20 +151,12 @@ namespace UnityEngine.InputSystem
         }
 
         public bool triggered { get { return AnyButton(b => b.wasPressedThisFrame); } }
-        public bool IsPressed() { return AnyButton(b => b.isPressed); }
-
-        public struct BindingSyntax
-        {
-            readonly InputAction action;
-            public BindingSyntax(InputAction action) { this.action = action; }
-            public BindingSyntax AddBinding(string path) { return action.AddBinding(path); }
-        }
     }
 }
 
 namespace UnityEngine.InputSystem.UI
 {
-    // Unity's UI input module; here the host sends the pointer events itself.
+    // Unity's UI input module, here only for PointersManager's using of this namespace; the host sends the pointer events itself.
     public class InputSystemUIInputModule : EventSystems.BaseInputModule { }
 }
 
@@ -299,7 +249,7 @@ namespace UnityEngine.StandIn
             foreach (InputDevice d in new InputDevice[] { Keyboard.current, Mouse.current })
                 foreach (var c in d.allControls)
                 {
-                    if (c is ButtonControl b) { b.held = b.pulse = b.down = false; b.downFrame = b.upFrame = int.MinValue; }
+                    if (c is ButtonControl b) { b.held = b.pulse = b.down = false; b.downFrame = int.MinValue; }
                     if (c is Vector2Control v) v.value = Vector2.zero;
                 }
         }

@@ -245,7 +245,7 @@ namespace UnityEngine.UI
         void Update()
         {
             var kb = InputSystem.Keyboard.current;
-            if (focused && (kb.enterKey.wasPressedThisFrame || kb.numpadEnterKey.wasPressedThisFrame)) DeactivateInputField();
+            if (focused && kb.enterKey.wasPressedThisFrame) DeactivateInputField();
         }
     }
 }
