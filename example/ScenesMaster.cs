@@ -38,8 +38,11 @@ public static partial class Scenes
         CanvasManager can = Ui("CanvasManager", ui).Add<CanvasManager>();
         CanvasGroup hud = Panel("Hud", ui, 0f, true);
         CanvasGroup cards = Panel("TeamCards", hud.transform);
-        UIRessourcesAmount amount = Ui("RessourcesAmount", hud.transform).Add<UIRessourcesAmount>()
-            .Set("slotItemMax", SlotItem("SlotItemMax")).Set("slotItemCur", SlotItem("SlotItemCur")).Art();
+        UIRessourcesAmount amount = Ui("RessourcesAmount", hud.transform).Add<UIRessourcesAmount>();
+        CanvasGroup eGridCur = Panel("eGridCur", amount.transform, 1f);
+        amount.Set("slotItemMax", SlotItem("SlotItemMax")).Set("slotItemCur", SlotItem("SlotItemCur"))
+            .Set("eGridCur", eGridCur.gameObject).Set("eGridCurCanvas", eGridCur).Art();
+        ((CanvasGroup)Get(amount, "leakAlertCanvas")).gameObject.SetActive(false);
         CanvasGroup pauseAlert = Panel("PauseActiveAlert", hud.transform);
 
         CanvasGroup config = Panel("ConfigPanel", ui);
@@ -276,6 +279,7 @@ public static partial class Scenes
         u.unitUI.numsCanvasGroup = canvas.gameObject.Add<CanvasGroup>();
         u.unitUI.numsList = new System.Collections.Generic.List<GameObject>();
         for (int i = 0; i < 6; i++) u.unitUI.numsList.Add(Label("Num" + (i + 1), canvas.transform, (i + 1).ToString()).gameObject);
+        u.unitUI.numsList.ForEach(n => n.SetActive(false));
         Label("TopPanel", canvas.transform).gameObject.Add<UnitUiTopPanel>().unit = go;
         u.behaviourImage = Ui("BehaviourImage", canvas.transform).Add<Image>();
         u.behaviourImage.color = new Color32(0, 0, 0, 0);

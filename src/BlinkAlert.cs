@@ -11,10 +11,7 @@ public class BlinkAlert : MonoBehaviour {
     private int iterations = 7;
 
 
-    /// <summary>
-    /// The CanvasGroup is looked up in Start, so InitBlinkAlert needs to be called after that.
-    /// </summary>
-    void Start () {
+    void Awake () {
         targetCanvaGroup = this.gameObject.GetComponent<CanvasGroup>();
     }
 

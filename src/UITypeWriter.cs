@@ -54,6 +54,11 @@ public class UITypeWriter : MonoBehaviour
         UIText = gameObject.GetComponent<Text>();
     }
 
+    void OnDestroy()
+    {
+        AudioManager.Am.StopTextPrompt();
+    }
+
     // Update is called once per frame
     void Update()
     {

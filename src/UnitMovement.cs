@@ -206,6 +206,7 @@ public class UnitMovement : MonoBehaviour
             return;
         }
 
+        unit.isLive = false;
         DialogboxManager.Dm.AddMessageStack(new string[] { "400" });
         foreach (Unit u in companionsInLevel)
         {
