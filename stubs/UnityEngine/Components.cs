@@ -23,7 +23,7 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
+        public float pitch = 1f;
         public bool loop;
         bool playing;
         double startedAt;
@@ -52,11 +52,7 @@ namespace UnityEngine
         // Module state lives in the system; the module struct writes through to it, as in Unity.
         internal bool emissionEnabled = true;
         internal MinMaxCurve rate = new MinMaxCurve(10f);
-        bool playing;
-        public bool isPlaying => playing;
         public EmissionModule emission => new EmissionModule(this);
-        public void Play() { foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) p.playing = true; }
-        public void Stop() { foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) p.playing = false; }
         public struct EmissionModule
         {
             readonly ParticleSystem ps;
@@ -70,7 +66,6 @@ namespace UnityEngine
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) : this(time, value, 0, 0) { }
         public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 

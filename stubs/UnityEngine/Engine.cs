@@ -219,7 +219,7 @@ namespace UnityEngine.StandIn
                 if (c.done) continue;
                 if (!Alive(c.owner)) { Stop(c); continue; }
                 if (c.wait is Coroutine || Time.frameCount < c.readyFrame) continue;
-                if (c.wait is AsyncOperation op && !op.isDone) continue;
+                if (c.wait is AsyncOperation op && !op.done) continue;
                 if (Time.timeD < c.waitUntil - Eps) continue;
                 Step(c);
             }

@@ -35,18 +35,15 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             var sb = new StringBuilder();
-            WriteObject(sb, obj, obj.GetType(), prettyPrint, 0);
+            WriteObject(sb, obj, obj.GetType(), 0);
             return sb.ToString();
         }
 
-        static void Indent(StringBuilder sb, bool pretty, int level) { if (pretty) { sb.Append('\n').Append(' ', level * 4); } }
-
-        static void WriteObject(StringBuilder sb, object obj, Type t, bool pretty, int level)
+        static void WriteObject(StringBuilder sb, object obj, Type t, int level)
         {
             sb.Append('{');
             bool first = true;
@@ -54,15 +51,13 @@ namespace UnityEngine
             {
                 if (!first) sb.Append(',');
                 first = false;
-                Indent(sb, pretty, level + 1);
-                sb.Append(JsonSerializer.Serialize(f.Name)).Append(pretty ? ": " : ":");
-                WriteValue(sb, f.GetValue(obj), f.FieldType, pretty, level + 1);
+                sb.Append(JsonSerializer.Serialize(f.Name)).Append(':');
+                WriteValue(sb, f.GetValue(obj), f.FieldType, level + 1);
             }
-            if (!first) Indent(sb, pretty, level);
             sb.Append('}');
         }
 
-        static void WriteValue(StringBuilder sb, object v, Type t, bool pretty, int level)
+        static void WriteValue(StringBuilder sb, object v, Type t, int level)
         {
             if (t == typeof(string)) { sb.Append(JsonSerializer.Serialize((string)v ?? "")); return; }
             if (t == typeof(bool)) { sb.Append((bool)v ? "true" : "false"); return; }
@@ -80,15 +75,13 @@ namespace UnityEngine
                     {
                         if (!first) sb.Append(',');
                         first = false;
-                        Indent(sb, pretty, level + 1);
-                        WriteValue(sb, e, et, pretty, level + 1);
+                        WriteValue(sb, e, et, level + 1);
                     }
-                if (!first) Indent(sb, pretty, level);
                 sb.Append(']');
                 return;
             }
             if (level > 10) { sb.Append("{}"); return; }
-            WriteObject(sb, v ?? New(t), t, pretty, level);
+            WriteObject(sb, v ?? New(t), t, level);
         }
 
         static object New(Type t)
@@ -97,22 +90,16 @@ namespace UnityEngine
             catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(t); }
         }
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
-            if (string.IsNullOrWhiteSpace(json)) return null;
+            Type type = typeof(T);
+            if (string.IsNullOrWhiteSpace(json)) return default;
             if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             var obj = New(type);
-            FromJsonOverwrite(json, ref obj);
-            return obj;
-        }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => FromJsonOverwrite(json, ref objectToOverwrite);
-        static void FromJsonOverwrite(string json, ref object obj)
-        {
-            if (string.IsNullOrWhiteSpace(json) || obj == null) return;
             using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             if (doc.RootElement.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
-            Fill(doc.RootElement, obj, obj.GetType());
+            Fill(doc.RootElement, obj, type);
+            return (T)obj;
         }
 
         static void Fill(JsonElement e, object obj, Type t)

@@ -29,11 +29,9 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true, position, rotation);
         public static void Destroy(Object obj) => Engine.QueueDestroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Engine.QueueDestroy(obj, t);
         public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(target);
     }
 
@@ -46,7 +44,6 @@ namespace UnityEngine
         internal SceneData sd;
         internal bool active = true;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
         public GameObject(string name, params Type[] components)
         {
@@ -138,9 +135,6 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
         }
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.routine == routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
-        public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.methodName == methodName);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
     }
 
@@ -173,7 +167,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
-        public bool isDone => done;
-        public float progress => done ? 1f : 0f;
     }
 }

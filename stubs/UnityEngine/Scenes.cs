@@ -28,6 +28,5 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) => Engine.RequestLoad(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.RequestLoad(sceneName, mode);
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => Engine.RequestUnload(Engine.loaded.FirstOrDefault(s => s.buildIndex == sceneBuildIndex));
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => Engine.RequestUnload(Engine.loaded.FirstOrDefault(s => s.name == sceneName));
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
     {
         internal static double timeD, unscaledD, realD;
         static float scale = 1f;
-        public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledD;
         public static float realtimeSinceStartup => (float)realD;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }

@@ -18,15 +18,10 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value.normalized; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position { get => par != null ? par.TransformPoint(lp) : lp; set => lp = par != null ? par.InverseTransformPoint(value) : value; }
         public Quaternion rotation { get => par != null ? par.rotation * lr : lr; set => lr = (par != null ? Quaternion.Inverse(par.rotation) * value : value).normalized; }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => par != null ? Vector3.Scale(par.lossyScale, ls) : ls;
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { rotation = r; position = p; }
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) { var q = lp + lr * Vector3.Scale(ls, p); return par != null ? par.TransformPoint(q) : q; }
         public Vector3 InverseTransformPoint(Vector3 p) { if (par != null) p = par.InverseTransformPoint(p); return Div(Quaternion.Inverse(lr) * (p - lp), ls); }
@@ -34,7 +29,6 @@ namespace UnityEngine
         internal static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(s.x != 0 ? a.x / s.x : 0, s.y != 0 ? a.y / s.y : 0, s.z != 0 ? a.z / s.z : 0);
 
         public Transform parent { get => par; set => SetParent(value, true); }
-        public Transform root => par != null ? par.root : this;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public void SetParent(Transform p) => SetParent(p, true);
@@ -51,7 +45,6 @@ namespace UnityEngine
         }
         public int GetSiblingIndex() => par != null ? par.children.IndexOf(this) : go.sd?.Roots().ToList().IndexOf(go) ?? 0;
         public void SetAsFirstSibling() { if (par == null) return; par.children.Remove(this); par.children.Insert(0, this); }
-        public Transform Find(string n) { foreach (var c in children) if (c.go.name == n) return c; return null; }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public void Translate(Vector3 t, Space relativeTo = Space.Self) { position += relativeTo == Space.World ? t : TransformDirection(t); }

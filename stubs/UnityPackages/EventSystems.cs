@@ -135,7 +135,6 @@ namespace UnityEngine.EventSystems
                 CanvasGroup cg = t.GetComponent<CanvasGroup>();
                 if (cg == null || !cg.enabled) continue;
                 if (!cg.blocksRaycasts) return false;
-                if (cg.ignoreParentGroups) break;
             }
             return true;
         }

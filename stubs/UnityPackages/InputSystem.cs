@@ -217,7 +217,6 @@ namespace UnityEngine.StandIn
         }
 
         public static void PressKey(string controlName) { Button(controlName).pulse = true; }
-        public static void HoldKey(string controlName, bool down) { Button(controlName).held = down; }
         public static void SetMouseButton(string button, bool down) { Button(button).held = down; }
 
         public static void SetMousePosition(Vector2 position)

@@ -16,7 +16,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public T value;
         public ParameterOverride() { }
-        public ParameterOverride(T value) { this.value = value; }
         public void Override(T x) { overrideState = true; value = x; }
         public static implicit operator T(ParameterOverride<T> prop) { return prop.value; }
     }

@@ -10,8 +10,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     // A listener wired as the inspector does: kept through Instantiate, its target remapped to the clone.
     [Serializable]
@@ -25,8 +23,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
-
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
 
         // The stand-in's own form of the editor's UnityEventTools.AddPersistentListener.
         protected void AddPersistent(Delegate call)
@@ -57,8 +53,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> calls;
         List<UnityAction> Calls { get { return calls ??= new List<UnityAction>(); } }
         public void AddListener(UnityAction call) { Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { Calls.Remove(call); }
-        public void RemoveAllListeners() { Calls.Clear(); }
         public void AddPersistentListener(UnityAction call) { AddPersistent(call); }
         public void Invoke()
         {
@@ -73,9 +67,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction<T0>> calls;
         List<UnityAction<T0>> Calls { get { return calls ??= new List<UnityAction<T0>>(); } }
         public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Calls.Remove(call); }
-        public void RemoveAllListeners() { Calls.Clear(); }
-        public void AddPersistentListener(UnityAction<T0> call) { AddPersistent(call); }
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });
@@ -96,7 +87,6 @@ namespace UnityEngine
         public float alpha = 1f;
         public bool interactable = true;
         public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 
     // The alpha that Graphic.CrossFadeAlpha moves (a plain holder here, not a component).
@@ -158,7 +148,6 @@ namespace UnityEngine.UI
                 CanvasGroup cg = t.GetComponent<CanvasGroup>();
                 if (cg == null || !cg.enabled) continue;
                 if (!cg.interactable) return false;
-                if (cg.ignoreParentGroups) break;
             }
             return true;
         }
@@ -189,7 +178,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_Value;
         public float minValue = 0f;
         public float maxValue = 1f;
-        public bool wholeNumbers;
 
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public virtual float value { get { return m_Value; } set { Set(value, true); } }
@@ -197,7 +185,6 @@ namespace UnityEngine.UI
         void Set(float input, bool notify)
         {
             float v = Mathf.Clamp(input, Mathf.Min(minValue, maxValue), Mathf.Max(minValue, maxValue));
-            if (wholeNumbers) v = Mathf.Round(v);
             if (v == m_Value) return;
             m_Value = v;
             if (notify) m_OnValueChanged.Invoke(v);
@@ -207,13 +194,10 @@ namespace UnityEngine.UI
     // Typing reaches it through Devices.TypeText while it is selected and focused; Enter ends the edit.
     public class InputField : Selectable, ISelectHandler, IDeselectHandler, IPointerClickHandler
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         public Text textComponent;
         [NonSerialized] bool focused;
 
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public bool isFocused { get { return focused; } }
 
         public string text
@@ -225,7 +209,6 @@ namespace UnityEngine.UI
                 if (v == m_Text) return;
                 m_Text = v;
                 if (textComponent != null) textComponent.text = v;
-                m_OnValueChanged.Invoke(v);
             }
         }
 
