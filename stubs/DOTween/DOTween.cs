@@ -16,10 +16,10 @@ namespace DG.Tweening
         InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo,
         InCirc, OutCirc, InOutCirc, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce
     }
-    public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-    [Flags] public enum AxisConstraint { None = 0, X = 2, Y = 4, Z = 8, W = 16 }
-    public enum ScrambleMode { None, All, Uppercase, Lowercase, Numerals, Custom }
+    public enum LoopType { Restart, Yoyo }
+    public enum RotateMode { Fast }
+    [Flags] public enum AxisConstraint { None = 0, X = 2, Y = 4, Z = 8 }
+    public enum ScrambleMode { None, All }
 
     static class EaseMath
     {
@@ -162,7 +162,6 @@ namespace DG.Tweening
 
         public Sequence Append(Tween t) { lastStart = duration; return Insert(duration, t); }
         public Sequence Join(Tween t) { return Insert(lastStart, t); }
-        public Sequence AppendInterval(float interval) { lastStart = duration; duration += interval; return this; }
     }
 
     // Runs every tween from one MonoBehaviour of its own, kept across scene loads.
@@ -226,8 +225,6 @@ namespace DG.Tweening
         public static void Init() { TweenManager.EnsureDriver(); }
         public static Sequence Sequence() { return TweenManager.Register(new Sequence()); }
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) { return TweenManager.Make(getter, setter, endValue, duration, TweenManager.Lerp, null); }
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) { return TweenManager.Make(getter, setter, endValue, duration, TweenManager.Lerp, null); }
-        public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) { return TweenManager.Make(getter, setter, endValue, duration, TweenManager.Lerp, null); }
     }
 
     public static class TweenSettingsExtensions
@@ -244,15 +241,11 @@ namespace DG.Tweening
     public static class TweenExtensions
     {
         // Accepts null, as fields are killed before their first tween.
-        public static void Kill(this Tween t, bool complete = false)
+        public static void Kill(this Tween t)
         {
-            if (t == null || !t.active) return;
-            if (complete && t.loops >= 0) { t.Goto(t.FullDuration); t.Finish(); }
-            else t.Stop();
+            if (t != null && t.active) t.Stop();
         }
 
-        public static bool IsActive(this Tween t) { return t != null && t.active; }
-        public static bool IsPlaying(this Tween t) { return t != null && t.active; }
         public static float Duration(this Tween t, bool includeLoops = true) { return includeLoops ? (t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops) : t.duration; }
     }
 }

@@ -11,7 +11,6 @@ namespace DG.Tweening
         static Tweener Float(DOGetter<float> g, DOSetter<float> s, float end, float duration, UnityEngine.Object target) { return TweenManager.Make(g, s, end, duration, TweenManager.Lerp, target); }
         static Tweener Vector(DOGetter<Vector3> g, DOSetter<Vector3> s, Vector3 end, float duration, UnityEngine.Object target) { return TweenManager.Make(g, s, end, duration, TweenManager.Lerp, target); }
         static float Snap(float v, bool snapping) { return snapping ? MathF.Round(v) : v; }
-        static Vector3 Snap(Vector3 v, bool snapping) { return snapping ? new Vector3(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z)) : v; }
         static float Wrap(float d) { return ((d % 360) + 540) % 360 - 180; }
         static Vector3 Shortest(Vector3 from, Vector3 to) { return new Vector3(from.x + Wrap(to.x - from.x), from.y + Wrap(to.y - from.y), from.z + Wrap(to.z - from.z)); }
 
@@ -40,14 +39,14 @@ namespace DG.Tweening
             return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
         }
 
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
-            return Vector(() => target.localPosition, x => target.localPosition = Snap(x, snapping), endValue, duration, target);
+            return Vector(() => target.localPosition, x => target.localPosition = x, endValue, duration, target);
         }
 
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
-            return Float(() => target.localPosition.x, x => { Vector3 p = target.localPosition; p.x = Snap(x, snapping); target.localPosition = p; }, endValue, duration, target);
+            return Float(() => target.localPosition.x, x => { Vector3 p = target.localPosition; p.x = x; target.localPosition = p; }, endValue, duration, target);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
@@ -55,12 +54,12 @@ namespace DG.Tweening
             return Float(() => target.localPosition.y, x => { Vector3 p = target.localPosition; p.y = Snap(x, snapping); target.localPosition = p; }, endValue, duration, target);
         }
 
-        public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration)
         {
-            return Float(() => target.localPosition.z, x => { Vector3 p = target.localPosition; p.z = Snap(x, snapping); target.localPosition = p; }, endValue, duration, target);
+            return Float(() => target.localPosition.z, x => { Vector3 p = target.localPosition; p.z = x; target.localPosition = p; }, endValue, duration, target);
         }
 
-        // Fast turns each angle the short way round; FastBeyond360 goes to the angles as given; the AxisAdd modes add them.
+        // Fast turns each angle the short way round.
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             Vector3 start = Vector3.zero, to = endValue;
@@ -68,21 +67,21 @@ namespace DG.Tweening
             tw.startup = () =>
             {
                 start = target.localRotation.eulerAngles;
-                to = mode == RotateMode.Fast ? Shortest(start, endValue) : mode == RotateMode.FastBeyond360 ? endValue : start + endValue;
+                to = Shortest(start, endValue);
             };
             tw.apply = e => target.localRotation = Quaternion.Euler(TweenManager.Lerp(start, to, e));
             return TweenManager.Register(tw);
         }
 
         // Turns the transform to face a world point; a constraint keeps the turn on its axes only.
-        public static Tweener DOLookAt(this Transform target, Vector3 towards, float duration, AxisConstraint axisConstraint = AxisConstraint.None, Vector3? up = null)
+        public static Tweener DOLookAt(this Transform target, Vector3 towards, float duration, AxisConstraint axisConstraint = AxisConstraint.None)
         {
             Vector3 start = Vector3.zero, to = Vector3.zero;
             var tw = new Tweener { duration = duration, target = target, hasTarget = true };
             tw.startup = () =>
             {
                 start = target.rotation.eulerAngles;
-                Vector3 look = Quaternion.LookRotation(towards - target.position, up ?? Vector3.up).eulerAngles;
+                Vector3 look = Quaternion.LookRotation(towards - target.position).eulerAngles;
                 if (axisConstraint != AxisConstraint.None)
                 {
                     if ((axisConstraint & AxisConstraint.X) == 0) look.x = start.x;
@@ -97,24 +96,17 @@ namespace DG.Tweening
 
         public static Tweener DOText(this TMP_Text target, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
         {
-            return Text(() => target.text, x => target.text = x, endValue, duration, scrambleMode, scrambleChars, target);
-        }
-
-        public static Tweener DOText(this Text target, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
-        {
-            return Text(() => target.text, x => target.text = x, endValue, duration, scrambleMode, scrambleChars, target);
+            return Text(() => target.text, x => target.text = x, endValue, duration, scrambleMode, target);
         }
 
         static readonly System.Random scrambleRandom = new System.Random();
 
         // The end text is written in from the left; the rest shows the old text or scrambled characters.
-        static Tweener Text(DOGetter<string> getter, DOSetter<string> setter, string endValue, float duration, ScrambleMode mode, string custom, UnityEngine.Object target)
+        static Tweener Text(DOGetter<string> getter, DOSetter<string> setter, string endValue, float duration, ScrambleMode mode, UnityEngine.Object target)
         {
             endValue ??= "";
             string start = "";
-            const string upper = "ABCDEFGHIJKLMNOPQRSTUVWXYZ", lower = "abcdefghijklmnopqrstuvwxyz", digits = "0123456789";
-            string chars = mode == ScrambleMode.All ? upper + lower + digits : mode == ScrambleMode.Uppercase ? upper
-                : mode == ScrambleMode.Lowercase ? lower : mode == ScrambleMode.Numerals ? digits : mode == ScrambleMode.Custom ? custom : null;
+            string chars = mode == ScrambleMode.All ? "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789" : null;
             var tw = new Tweener { duration = duration, target = target, hasTarget = true };
             tw.startup = () => start = getter() ?? "";
             tw.apply = e =>
