@@ -79,8 +79,7 @@ public static partial class Scenes
     {
         ItemBlueprint b = Item<ItemBlueprint>(id, ItemDatas.ItemType.blueprint, c, r);
         b.blueprintType = type;
-        b.thisItem = b.GetComponent<Item>();
-        Add<ItemPluginCircle>("PluginCircle", b.transform).Set("item", b.thisItem);
+        Add<ItemPluginCircle>("PluginCircle", b.transform).Set("item", b.GetComponent<Item>());
         return b;
     }
 
@@ -94,7 +93,6 @@ public static partial class Scenes
     static ItemPortal Portal(string id, string toLevel, int c, int r, bool last, bool end, params string[] conditions)
     {
         ItemPortal p = Item<ItemPortal>(id, ItemDatas.ItemType.portal, c, r).Art();
-        p.thisItem = p.GetComponent<Item>();
         p.portalId = id;
         p.toLevel = toLevel;
         p.isLastPortal = last;
@@ -118,14 +116,12 @@ public static partial class Scenes
         e.label = label;
     }
 
-    static Unit LevelUnit(string id, string name, Unit.UnitFaction faction, Unit.UnitType type, int structure, int c, int r)
+    static Unit LevelUnit(string id, string name, Unit.UnitFaction faction, Unit.UnitType type, int c, int r)
     {
         GameObject go = Go(id, unitsCont);
         go.transform.position = T(c, r).transform.position;
         Unit u = UnitBody(go, name, faction, type);
         u.unitDatas.unitId = id;
-        u.unitDatas.structureCur = u.unitDatas.structureMax = structure;
-        u.unitDatas.baseTile = T(c, r).tileDatas.tileId;
         T(c, r).spawnFree = true;
         return u;
     }
@@ -163,22 +159,18 @@ public static partial class Scenes
         Ressource("A_ressource_east", 6, 4);
 
         ItemDoor door = Item<ItemDoor>("A_door", ItemDatas.ItemType.door, 5, 2, true).Art();
-        door.thisItem = door.GetComponent<Item>();
         ItemKey key = Item<ItemKey>("A_key", ItemDatas.ItemType.key, 3, 2, true).Art();
-        key.thisItem = key.GetComponent<Item>();
         key.keyId = "A_key";
         key.door = door;
 
         ItemRespawnCapsule capsule = Item<ItemRespawnCapsule>("A_respawn_capsule", ItemDatas.ItemType.respawnCapsule, 1, 0);
-        capsule.thisItem = capsule.GetComponent<Item>();
         ItemRespawnTerminal terminal = Item<ItemRespawnTerminal>("A_respawn_terminal", ItemDatas.ItemType.respawnTerminal, 0, 0, true);
-        terminal.thisItem = terminal.GetComponent<Item>();
         terminal.itemRespawnCapsule = capsule;
 
         Portal("A_portal_to_B", "level_00B", 9, 1, false, false);
 
-        LevelUnit("unit_errand_A1", "errand", Unit.UnitFaction.neutral, Unit.UnitType.errand, 2, 3, 1);
-        LevelUnit("unit_sentry_A1", "sentry", Unit.UnitFaction.enemy, Unit.UnitType.sentry, 2, 9, 5);
+        LevelUnit("unit_errand_A1", "errand", Unit.UnitFaction.neutral, Unit.UnitType.errand, 3, 1);
+        LevelUnit("unit_sentry_A1", "sentry", Unit.UnitFaction.enemy, Unit.UnitType.sentry, 9, 5);
     }
 
     // level_00B: the way back, the memory tower with a pair of paths, the entropy tower with its two
@@ -214,7 +206,6 @@ public static partial class Scenes
 
         Step(7, 4, 1, true);
         ItemEnergySource energy = Item<ItemEnergySource>("B_energy_source", ItemDatas.ItemType.energysource, 7, 5, true);
-        energy.thisItem = energy.GetComponent<Item>();
         energy.pathTiles = Path(7, 4, 7, 3);
         energy.Set("exitPortal", end);
 
@@ -226,7 +217,7 @@ public static partial class Scenes
         Blueprint("B_upgrade_energy", ItemBlueprint.BlueprintType.energy, 0, 5);
         Blueprint("B_upgrade_slot", ItemBlueprint.BlueprintType.slot, 5, 5);
         Blueprint("B_upgrade_structure", ItemBlueprint.BlueprintType.structure, 6, 5);
-        LevelUnit("unit_errand_B1", "errand", Unit.UnitFaction.neutral, Unit.UnitType.errand, 2, 2, 2);
+        LevelUnit("unit_errand_B1", "errand", Unit.UnitFaction.neutral, Unit.UnitType.errand, 2, 2);
     }
 
     // A tower starts unlit: its lights off but the rotating "off" light.
@@ -240,7 +231,6 @@ public static partial class Scenes
     static void EntropySource(string id, int pathId, int c, int r, List<Tile> path, ItemEntropyTower tower)
     {
         ItemEntropySource s = Item<ItemEntropySource>(id, ItemDatas.ItemType.entropysource, c, r, true);
-        s.thisItem = s.GetComponent<Item>();
         s.pathTiles = path;
         s.Set("pathId", pathId).Set("entropyTower", tower);
     }
@@ -248,7 +238,6 @@ public static partial class Scenes
     static ItemMemoryPath MemoryPath(string id, int c, int r, ItemMemoryTower tower)
     {
         ItemMemoryPath p = Item<ItemMemoryPath>(id, ItemDatas.ItemType.memoryPath, c, r).Art();
-        p.thisItem = p.GetComponent<Item>();
         p.memoryTower = tower;
         return p;
     }

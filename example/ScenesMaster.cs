@@ -87,7 +87,7 @@ public static partial class Scenes
         Button("Restart", menu.transform, mm.GameRestart);
         Button("Exit", menu.transform, mm.GameExit);
         Button("Quit", menu.transform, mm.GameQuit);
-        Pointers(actionMenu);
+        Pointers();
 
         GameManager gm = Add<GameManager>("GameManager", managers.transform);
         gm.Set("pauseActiveAlert", pauseAlert)
@@ -96,7 +96,7 @@ public static partial class Scenes
                 Item item = go.Add<Item>();
                 item.itemDatas = new ItemDatas { itemId = "decoy", itemType = ItemDatas.ItemType.decoy };
                 item.Art(1);
-                go.Add<ItemDecoy>().Set("thisItem", item);
+                go.Add<ItemDecoy>();
             }));
         gm.uIRessourcesAmount = amount;
         gm.uIAlertEnergy = Ui("AlertEnergy", hud.transform);
@@ -144,7 +144,7 @@ public static partial class Scenes
     }
 
     // Cursor images over everything, kept across loads by PointersManager.
-    static void Pointers(OverActionMenu actionMenu)
+    static void Pointers()
     {
         Canvas canvas = Canvas("Pointers");
         PointersManager pm = canvas.gameObject.Add<PointersManager>();
@@ -154,7 +154,6 @@ public static partial class Scenes
         UIPointerMovingLoop loop = Ui("MovingLoop", text.transform).Add<UIPointerMovingLoop>().Art();
         text.Set("thisRectTransform", text.GetComponent<RectTransform>()).Set("movingLoop", loop).Art();
         pm.Set("pointerNeutral", neutral).Set("thisRectTransform", canvas.GetComponent<RectTransform>());
-        pm._overActionMenu = actionMenu;
         pm.pointerText = text;
     }
 
