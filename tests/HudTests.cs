@@ -12,20 +12,6 @@ public class HudTests : GameTest
     static string Shown(string f) { return ((Text)Wire.Get(DialogboxManager.Dm, f)).text; }
     static bool On(string path) { return Session.Find(path).activeInHierarchy; }
 
-    // A new game whose save holds companions and unfitted plugins, taken up by the menu's Restart.
-    void NewGameWith(int comps, params BT[] plugins)
-    {
-        NewGame();
-        TeamDatas team = SaveManager.Sm.saveGameData.teamDatas;
-        team.companionSlots = comps + 1;
-        for (int i = 1; i <= comps; i++)
-            team.unitsDatas.Add(new UnitDatas { unitId = "unit_c" + i, unitName = "c" + i, unitFaction = Unit.UnitFaction.player, unitType = Unit.UnitType.companion });
-        foreach (BT p in plugins) team.collectedPlugins.Add(new PluginCollectedItem(p, null));
-        Play("key escape", "click Restart", "wait 5");
-        SkipMessages();
-        Play("wait 1");
-    }
-
     [Fact]
     public void FreezerMessagesTypeSkipLogAndResume()
     {
@@ -69,36 +55,29 @@ public class HudTests : GameTest
         Assert.Contains("gather resources", Shown("messageboxText"));
     }
 
+    // The action menu released off its options tells how to use it: a unique message, shown once in the game.
     [Fact]
     public void PromptCardsAndUniqueMessagesAcrossLevelsAndReloads()
     {
         NewGame();
-        TeamManager.Tm.EnergyCur = 12f;
-        Play("down tile_2_2", "enter Option_Move", "up", "wait 2.5");
-        Assert.Contains("resources point", Play("look"));
+        Play("down tile_1_1", "up", "wait 0.5");
+        Assert.True(Said("106"));
         SkipMessages();
-        Play("wait 1");
+        Assert.Contains("resources point", Walk("tile_2_2"));
         Assert.Contains("prompt: ._ collecting energy /.", Play("look"));
         UIPromptCard card = Session.Find("PromptBoxCont").GetComponentInChildren<UIPromptCard>();
         Play("wait 4.2");
         Assert.True(card.mText.canvasRenderer.GetAlpha() < 1f);
         Play("wait 1");
         Assert.True(card == null);
+        Assert.DoesNotContain("resources point", Walk("tile_1_2"));
 
-        // a unique message never comes again, in any level, after a reload too
-        DialogboxManager.Dm.AddMessageStack(new[] { "104", "104" });
-        Assert.False(DialogboxManager.Dm.messageBoxIsOn);
-        MasterManager.Mm.GotoLevel("level_00B");
-        Play("wait 7");
+        ToLevelB();
         Restart();
-        Play("click Load", "wait 5");
+        Play("wait 1", "click Load", "wait 5", "down tile_1_2");
         Assert.Equal("level_00B", DialogboxManager.Dm.lastLevelTitle);
-        DialogboxManager.Dm.AddMessageStack(new[] { "001", "104", "300" });
-        Assert.False(DialogboxManager.Dm.messageBoxIsOn);
-        Assert.Contains("collecting energy", Play("wait 1", "look"));
-        DialogboxManager.Dm.AddMessageStack(new[] { "114", "114" });
-        Assert.Equal("114", Assert.Single(SaveManager.Sm.curSavedLevel.uniqueMessages));
-        Play("key space", "key space");
+        Assert.True(CanvasManager.Can.overActionMenu.isDisplayed);
+        Play("up", "wait 0.5");
         Assert.False(DialogboxManager.Dm.messageBoxIsOn);
     }
 
@@ -144,15 +123,21 @@ public class HudTests : GameTest
         Assert.True(session.Ended);
     }
 
+    // A free slot shows an empty card; a companion's empty slots blink while a plugin waits to be fitted.
     [Fact]
     public void TeamCardsEmptySlotsAndBlinkingAddButtons()
     {
-        NewGameWith(2, BT.attack);
+        NewGame();
         Transform cards = (Transform)Wire.Get(CanvasManager.Can, "teamCardsCont");
-        Assert.Equal(new[] { "1 unit_node", "2 unit_c1", "3 unit_c2", "empty" }, cards.Cast<Transform>().Select(t => t.GetComponent<TeamUnitCard>()
-            is TeamUnitCard c ? ((TMPro.TMP_Text)Wire.Get(c, "numLabel")).text + " " + c.unit.name : "empty"));
-        Assert.False(On("TeamCards/#0/Slot0"));
-        CanvasGroup add = Session.Find("TeamCards/#2/Slot1/AddButton").GetComponent<CanvasGroup>();
+        string[] Cards() { return cards.Cast<Transform>().Select(t => t.GetComponent<TeamUnitCard>() is TeamUnitCard c ? ((TMPro.TMP_Text)Wire.Get(c, "numLabel")).text + " " + c.unit.name : "empty").ToArray(); }
+        Walk("tile_1_2");
+        Assert.Equal(new[] { "1 unit_node", "empty" }, Cards());
+        Walk("tile_1_1");
+        Act("tile_3_1", "Convert");
+        Assert.Equal(new[] { "1 unit_node", "2 unit_errand_A1" }, Cards());
+        Assert.False(On("TeamCards/#0/Slot0") || On("TeamCards/#1/Slot0/AddButton"));
+        Walk("tile_2_1");
+        CanvasGroup add = Session.Find("TeamCards/#1/Slot1/AddButton").GetComponent<CanvasGroup>();
         float min = 1f;
         for (int i = 0; i < 12; i++) { Play("wait 0.1"); min = Mathf.Min(min, add.alpha); }
         Assert.True(min < 0.5f);
@@ -161,40 +146,42 @@ public class HudTests : GameTest
         Assert.Equal(1f, Alpha(CanvasManager.Can, "configPanel"));
         Play("enter PluginPlaceHolder(Clone)", "click PluginPlaceHolder(Clone)/PluginToAssignCont/#0", "wait 0.3");
         Assert.True(On("TeamCards/#1/Slot0/activeLabel"));
-        Assert.False(On("TeamCards/#1/Slot1/AddButton") || On("TeamCards/#2/Slot0/AddButton") || On("TeamCards/#2/Slot1/AddButton"));
+        Assert.False(On("TeamCards/#1/Slot1/AddButton"));
     }
 
     [Fact]
     public void PluginConfigFitsRemovesAndListsCompanions()
     {
-        NewGameWith(1, BT.attack, BT.scout);
-        Unit c1 = TeamManager.Tm.unitDictPlayer["unit_c1"];
+        Companion();
         Play("key c", "enter PluginPlaceHolder(Clone)", "wait 0.5");
-        Assert.Contains("clickable: PluginToAssignCont/#1 'scout'", Play("look"));
-        Play("enter PluginPlaceHolder(Clone)/PluginToAssignCont/#1", "wait 1");
-        Assert.True(On("PluginPlaceHolder(Clone)/PluginToAssignCont/#1"));
-        Play("click PluginPlaceHolder(Clone)/PluginToAssignCont/#1");
-        Assert.Equal(new[] { BT.scout, BT.none }, c1.unitDatas.pluginsActive);
-        Assert.Equal(5, c1.MoveDistance);
+        Assert.Contains("clickable: PluginToAssignCont/#1 'protect'", Play("look"));
+        Play("enter PluginPlaceHolder(Clone)/PluginToAssignCont/#0", "wait 1");
+        Assert.True(On("PluginPlaceHolder(Clone)/PluginToAssignCont/#0"));
+        Play("click PluginPlaceHolder(Clone)/PluginToAssignCont/#0");
+        Assert.Equal(new[] { BT.scout, BT.none }, Comp.unitDatas.pluginsActive);
+        Assert.Equal(5, Comp.MoveDistance);
         Assert.False(On("PluginItem(Clone)/ConfirmDelBtn"));
 
         Play("enter PluginItem(Clone)", "enter PluginItem(Clone)/DelBtn", "click PluginItem(Clone)/DelBtn", "click PluginItem(Clone)/ConfirmDelBtn/AbordBtn");
         Assert.True(On("PluginItem(Clone)/DelBtn"));
-        Assert.Equal(BT.scout, c1.unitDatas.pluginsActive[0]);
+        Assert.Equal(BT.scout, Comp.unitDatas.pluginsActive[0]);
         Play("click PluginItem(Clone)/DelBtn", "click PluginItem(Clone)/ConfirmDelBtn");
-        Assert.Equal(BT.none, c1.unitDatas.pluginsActive[0]);
-        Assert.Equal(3, c1.MoveDistance);
-        Assert.Equal(2, TeamManager.Tm.GetAvailableCollectedItem());
+        Assert.Equal(BT.none, Comp.unitDatas.pluginsActive[0]);
+        Assert.Equal(3, Comp.MoveDistance);
+        Assert.Equal(5, TeamManager.Tm.GetAvailableCollectedItem());
 
         // a plugin's entry lists the companions with a free slot, not the node
+        UIPluginForAssign[] List() { return Session.Find("PluginForAssignCont(Clone)/PluginForAssignList").GetComponentsInChildren<UIPluginForAssign>(); }
         Play("click PluginForAssignCont(Clone)");
-        Assert.Equal("c1", Assert.Single(Session.Find("PluginForAssignCont(Clone)/PluginForAssignList").GetComponentsInChildren<UIPluginForAssign>()).UnitItem.unitDatas.unitName);
-        Play("click PluginForAssignCont(Clone)/PluginForAssignList/#0", "wait 0.1");
-        Assert.Equal(3, c1.AttackStrength);
-        Play("click PluginForAssignCont(Clone)", "click PluginForAssignCont(Clone)/PluginForAssignList/#0", "wait 0.1");
-        Assert.Equal(new[] { BT.attack, BT.scout }, c1.unitDatas.pluginsActive);
+        Assert.Equal("errand", Assert.Single(List()).UnitItem.unitDatas.unitName);
+        for (int i = 0; i < 2; i++) Play("click PluginForAssignCont(Clone)", "click PluginForAssignCont(Clone)/PluginForAssignList/#0", "wait 0.1");
+        Assert.Equal(new[] { BT.scout, BT.protect }, Comp.unitDatas.pluginsActive);
+        Play("click PluginForAssignCont(Clone)");
+        Assert.Empty(List());
     }
 
+    // The grid blinks while charging (the message box up or not) and stops when the node leaves; the grids follow
+    // the energy, its maximum and the cells.
     [Fact]
     public void ResourceGridsFollowEnergyAndCellsAndBlinkWhileCharging()
     {
@@ -202,22 +189,20 @@ public class HudTests : GameTest
         UIRessourcesAmount hud = CanvasManager.Can.uiRessourcesAmount;
         UIRessourcesStats stats = CanvasManager.Can.uiRessourcesStats;
         int N(object o, string f) { return ((GameObject)Wire.Get(o, f)).transform.childCount; }
-        TeamManager.Tm.EnergyCur = 13f;
-        TeamManager.Tm.teamDatas.cells = 5;
-        TeamManager.Tm.EnergyCap = 24f;
-        Play("wait 0.1");
-        Assert.Equal(new[] { 12, 6, 12, 6, 2 }, new[] { N(hud, "eGridMax"), N(hud, "eGridCur"), N(stats, "eGridMax"), N(stats, "eGridCur"), N(stats, "cGridCur") });
-
-        Play("down tile_2_2", "enter Option_Move", "up", "wait 2.5");
-        SkipMessages();
         CanvasGroup cur = (CanvasGroup)Wire.Get(hud, "eGridCurCanvas");
+        foreach (string t in new[] { "tile_0_1", "tile_1_1", "tile_0_1", "tile_1_1" }) Walk(t);
+        Play("down tile_2_2", "enter Option_Move", "up", "wait 2.5");
         float min = 1f;
         for (int i = 0; i < 10; i++) { Play("wait 0.1"); min = Mathf.Min(min, cur.alpha); }
-        Assert.True(min < 0.5f && TeamManager.Tm.EnergyCur > 12f);
-        Play("wait 10");
-        Assert.Equal(24f, TeamManager.Tm.EnergyCur);
+        Assert.True(min < 0.5f);
+        SkipMessages();
+        Play("wait 0.6");
+        Walk("tile_1_1");
         Assert.Equal(1f, cur.alpha);
-        Assert.Equal(12, N(hud, "eGridCur"));
+
+        ToLevelB();
+        Walk("tile_0_4");
+        Assert.Equal(new[] { 12, 8, 12, 8, 1 }, new[] { N(hud, "eGridMax"), N(hud, "eGridCur"), N(stats, "eGridMax"), N(stats, "eGridCur"), N(stats, "cGridCur") });
     }
 
     [Fact]
