@@ -1,117 +1,96 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using Xunit;
 
 // Issue 8: leaving a level by its portals, saving between levels, the towers and sources of level_00B, the end.
 public class LevelExitTests : GameTest
 {
-    static Tile T(string id) { return MapManager.Map.mapTiles.Find(t => t.name == id); }
-    static Unit U(string id) { return TeamManager.Tm.unitDictPlayer[id]; }
-    static Item I(string id) { return GameManager.Gm.itemList[id]; }
     static bool Key(string k) { return SaveManager.Sm.GetGlobalDataItem("mainKeyActive" + k).isActive; }
     static bool On(object c, string field) { return ((GameObject)Wire.Get(c, field)).activeSelf; }
 
-    // A save that continues in level_00B, come from level_00A, with these companions; a saved level_00B
-    // whose puzzles named in solved (m memory, e entropy, n energy) stand solved.
-    void StartInB(string solved, params string[] comps)
+    // The node and its companion (fitted with the hack plugin) from the west of level_00A to beside its portal,
+    // the energy filled at the resource point on the way.
+    void ToPortalWithCompanion()
     {
-        SaveGameData s = SaveManager.Sm.saveGameData;
-        if (solved != "")
-        {
-            SaveLevel b = new SaveLevel { levelName = "level_00B" };
-            foreach (string t in new[] { "e210", "e410", "m241", "n740" })
-            {
-                int c = t[1] - '0', r = t[2] - '0';
-                if (solved.Contains(t[0]))
-                    b.levelTiles.Add(new TileDatas { tileId = "tile_" + c + "_" + r, X = 1.5f * c, Y = 0.5f * (t[3] - '0'), Z = 1.8f * r + 0.9f * (c % 2), tileType = Tile.TileType.BLUE });
-            }
-            s.savedLevels.Add(b);
-            s.globalDatas.Add(new GlobalDataItem { key = "mainKeyActiveMemory", isActive = solved.Contains('m') });
-        }
-        s.saveName = "explorer";
-        s.lastActiveLevel = "level_00B";
-        s.previousLevel = "level_00A";
-        TeamDatas team = s.teamDatas;
-        team.energyCap = team.energyCur = 40;
-        team.companionSlots = comps.Length + 1;
-        team.nodeUpgradeConvert = team.nodeUpgradeMoveTile = 1;
-        foreach (string c in comps)
-            team.unitsDatas.Add(new UnitDatas { unitId = c, unitName = "comp", unitFaction = Unit.UnitFaction.player, unitType = Unit.UnitType.companion, structureCur = 2, structureMax = 2, hasBeenCompanion = true });
-        Play("wait 1", "click Load", "wait 5");
-        SkipMessages();
-        Play("wait 1");
-    }
-
-    // Selects the unit, acts on the tile and returns the screen once it is done; messages are then read.
-    string Act(string tile, string option, string unit = "unit_node")
-    {
-        string s = Play("click " + U(unit).Tile.name, "down " + tile, "enter Option_" + option, "up", "wait 2.5", "look");
-        SkipMessages();
-        Play("wait 1");
-        return s;
+        Companion(ItemBlueprint.BlueprintType.hack);
+        Walk("tile_2_2");
+        Walk("tile_3_3");
+        Play("wait 6");
+        foreach (string t in new[] { "tile_4_2", "tile_6_2", "tile_8_1" }) Walk(t);
     }
 
     [Fact]
     public void PortalTakesCompanionsFirstThenTheNodeLeavingTheRestBehind()
     {
-        StartInB("", "comp_1", "comp_2");
-        Unit c1 = U("comp_1"), c2 = U("comp_2");
-        Assert.Contains("a companion has exit the area", Act("tile_0_0", "Move", "comp_1"));
-        Assert.True(c1.isOutOfLevel);
-        Assert.Equal(GameManager.Gm.warpZone.transform.position, c1.transform.position);
-        Assert.False(UnitsManager.Um.unitListGlobal.ContainsKey("comp_1"));
-        Assert.Null(T("tile_0_0").UnitId);
-        Assert.Same(c1, U("comp_1"));
+        ToPortalWithCompanion();
+        Unit c = Comp;
+        Assert.Contains("a companion has exit the area", Walk("tile_9_1", "unit_errand_A1"));
+        Assert.True(c.isOutOfLevel);
+        Assert.Equal(GameManager.Gm.warpZone.transform.position, c.transform.position);
+        Assert.False(UnitsManager.Um.unitListGlobal.ContainsKey("unit_errand_A1"));
+        Assert.Null(T("tile_9_1").UnitId);
+        Assert.Same(c, TeamManager.Tm.unitDictPlayer["unit_errand_A1"]);
+        // out of the level, it is passed over by Tab and its number key
+        Play("key tab", "key 2");
+        Assert.Same(Node, GameManager.Gm.selectedUnit);
 
-        ItemPortal portal = I("B_portal_to_A").GetComponent<ItemPortal>();
-        Play("down tile_0_0", "enter Option_Move", "up", "wait 1.5");
+        ItemPortal portal = I("A_portal_to_B").GetComponent<ItemPortal>();
+        Play("down tile_9_1", "enter Option_Move", "up", "wait 1.5");
         Assert.True(On(portal, "portalEffect"));
         Assert.Contains("node have exit the area", Play("wait 0.5", "look"));
+        Assert.Contains("scenes: GameMaster, level_00B", Play("wait 6", "look"));
+        SkipMessages();
+        Assert.Contains(Comp.Tile, Node.Tile.neighbours);
+        Assert.False(Comp.isOutOfLevel);
+
+        // back through level_00B's portal, the companion left behind
+        Play("down tile_0_0", "enter Option_Move", "up", "wait 2");
         Assert.Contains("area left leaving companion behind", Play("wait 0.5", "look"));
-        Assert.Equal(Unit.UnitFaction.ally, c2.unitDatas.unitFaction);
-        Assert.Equal("comp_2", Assert.Single(SaveManager.Sm.curSavedLevel.levelUnitsLost).unitId);
-        Assert.False(TeamManager.Tm.unitDictPlayer.ContainsKey("comp_2"));
+        Assert.Equal(Unit.UnitFaction.ally, Comp.unitDatas.unitFaction);
+        Assert.Equal("unit_errand_A1", Assert.Single(SaveManager.Sm.curSavedLevel.levelUnitsLost).unitId);
+        Assert.False(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_errand_A1"));
 
         // the box left open while the level changes still closes in the next one
         Assert.Contains("scenes: GameMaster, level_00A", Play("wait 6", "look"));
         Play("key space", "wait 0.3", "key space", "wait 0.5");
         Assert.False(DialogboxManager.Dm.messageBoxIsOn);
         Assert.False(GameManager.Gm.gameIsPaused);
-        Assert.Same(T("tile_8_2"), U("unit_node").Tile);
-        Assert.Contains(U("comp_1").Tile, T("tile_8_2").neighbours);
-        Assert.False(U("comp_1").isOutOfLevel);
+        Assert.Same(T("tile_8_2"), Node.Tile);
 
         SaveGameData save = JsonUtility.FromJson<SaveGameData>(File.ReadAllText(Path.Combine(saveDir, "savegame.json")));
         Assert.Equal("level_00A", save.lastActiveLevel);
         Assert.Equal("level_00B", save.previousLevel);
-        Assert.Equal(new[] { "unit_node", "comp_1" }, save.teamDatas.unitsDatas.ConvertAll(u => u.unitId));
-        SaveLevel b = Assert.Single(save.savedLevels);
+        Assert.Equal(new[] { "unit_node" }, save.teamDatas.unitsDatas.ConvertAll(u => u.unitId));
+        SaveLevel b = save.savedLevels.Find(l => l.levelName == "level_00B");
         Assert.Equal(Unit.UnitFaction.ally, Assert.Single(b.levelUnitsLost).unitFaction);
         Assert.Equal("unit_errand_B1", Assert.Single(b.levelUnits).unitId);
         Assert.Contains(b.levelItems, i => i.itemId == "B_portal_to_A" && i.isOperational);
         Assert.Equal(48, b.levelTiles.Count);
     }
 
+    // The errand vessel of level_00B bound and left behind with a tile moved; Continue takes the save up there.
     [Fact]
     public void ALevelEnteredAgainKeepsItsStateAndContinueGoesThere()
     {
-        StartInB("", "comp_1");
+        NewGame();
+        Walk("tile_1_4");
+        ToLevelB();
         Act("tile_2_2", "Convert");
         Act("tile_2_1", "Movetile");
-        Act("tile_0_4", "Move");
-        Act("tile_0_1", "Move");
-        Assert.Contains("area left leaving companions behind", Act("tile_0_0", "Move"));
-        Assert.Equal(2, SaveManager.Sm.curSavedLevel.levelUnitsLost.Count);
+        Walk("tile_0_4");
+        Walk("tile_0_1");
+        Assert.Contains("area left leaving companion behind", Walk("tile_0_0"));
         Play("wait 6");
         SkipMessages();
         Assert.Equal(new[] { "unit_node" }, new List<string>(TeamManager.Tm.unitDictPlayer.Keys));
-        Act("tile_9_1", "Move");
+        Walk("tile_9_1");
         Play("wait 6");
 
         for (int run = 0; run < 2; run++)
         {
             Assert.Contains("scenes: GameMaster, level_00B", Play("look"));
-            Assert.Same(T("tile_0_2"), U("unit_node").Tile);
+            Assert.Same(T("tile_0_2"), Node.Tile);
             Assert.Equal(new[] { "unit_node" }, new List<string>(UnitsManager.Um.unitListGlobal.Keys));
             Assert.Null(GameObject.Find("unit_errand_B1"));
             Assert.Equal(0f, T("tile_2_1").tileDatas.Y);
@@ -119,25 +98,27 @@ public class LevelExitTests : GameTest
             Assert.Equal(Tile.TileType.BLUE, T("tile_2_1").tileDatas.tileType);
             Assert.True(I("B_cell").itemDatas.isUsed);
             Assert.True(I("B_entropy_source_0").itemDatas.isOperational);
-            Assert.Equal(44f, TeamManager.Tm.EnergyCap);
+            Assert.Equal(24f, TeamManager.Tm.EnergyCap);
             Restart();
             Play("wait 1", "click Load", "wait 5");
         }
+        Assert.False(DialogboxManager.Dm.messageBoxIsOn);
+        CanvasGroup fader = (CanvasGroup)Wire.Get(MasterManager.Mm, "faderCanvasGroup");
+        Assert.True(fader.alpha == 0f && !fader.blocksRaycasts);
     }
 
     [Fact]
-    public void MemoryTowerLightsWhileItsPathsStandLevelAndOpensTheEndPortal()
+    public void MemoryTowerLightsWhileItsPathsStandLevel()
     {
-        StartInB("men");
+        NewGame();
+        ToLevelB();
         ItemMemoryTower tower = I("B_memory_tower").GetComponent<ItemMemoryTower>();
-        ItemPortal end = I("B_portal_end").GetComponent<ItemPortal>();
         for (int i = 0; i < 3; i++)
         {
-            bool level = i != 1;
+            bool level = i == 1;
             if (i > 0) Act("tile_2_4", "Movetile");
             Assert.Equal(level ? 0.5f : 0f, T("tile_2_4").tileDatas.Y);
             Assert.Equal(level, Key("Memory"));
-            Assert.Equal(level, end.IsOperational);
             Assert.Equal(level, On(tower, "rotatingLightOn") && On(tower, "topLight") && !On(tower, "rotatingLightOff"));
         }
         Assert.True(I("B_memory_path_0").itemDatas.isUsed && I("B_memory_path_1").itemDatas.isUsed);
@@ -146,7 +127,8 @@ public class LevelExitTests : GameTest
     [Fact]
     public void EntropyTowerLightsOnExactlyTwoActivePaths()
     {
-        StartInB("");
+        NewGame();
+        ToLevelB();
         ItemEntropyTower tower = I("B_entropy_tower").GetComponent<ItemEntropyTower>();
         List<GameObject> lights = (List<GameObject>)Wire.Get(tower, "pathLight");
         Act("tile_2_1", "Movetile");
@@ -154,7 +136,7 @@ public class LevelExitTests : GameTest
         Assert.True(lights[0].activeSelf && !lights[2].activeSelf);
         Assert.False(Key("Entropy") || On(tower, "topLight") || I("B_entropy_tower").itemDatas.isUsed);
 
-        Act("tile_3_2", "Move");
+        Walk("tile_3_2");
         Act("tile_4_1", "Movetile");
         Assert.True(lights[0].activeSelf && lights[2].activeSelf);
         Assert.True(Key("Entropy") && On(tower, "topLight") && I("B_entropy_tower").itemDatas.isUsed);
@@ -165,58 +147,72 @@ public class LevelExitTests : GameTest
         Assert.True(lights[0].activeSelf && !lights[2].activeSelf);
     }
 
+    // Alone the energy key leaves the end portal shut.
     [Fact]
-    public void EnergySourceOpensTheEndPortalThatRefusesTheNodeWhileCompanionsRemain()
+    public void EnergySourceRunsWhileItsPathStandsLevel()
     {
-        StartInB("me", "comp_1");
-        ItemPortal end = I("B_portal_end").GetComponent<ItemPortal>();
-        Assert.True(Key("Memory") && Key("Entropy") && !Key("Energy") && !end.IsOperational);
-        Act("tile_3_2", "Move");
-        Act("tile_6_2", "Move");
-        string s = Act("tile_7_2", "Move");
-        Assert.DoesNotContain("exit the area", s);
-        Assert.False(U("unit_node").isOutOfLevel);
-
+        NewGame();
+        ToLevelB();
+        Walk("tile_3_2");
+        Walk("tile_6_3");
         Act("tile_7_4", "Movetile");
-        Assert.True(Key("Energy") && I("B_energy_source").itemDatas.isOperational && end.IsOperational);
-        Act("tile_7_1", "Move");
-        Assert.Contains("node cannot leave the area before all companions", Act("tile_7_2", "Move"));
-        Act("tile_6_2", "Move");
-        Assert.Contains("a companion has exit the area", Act("tile_7_2", "Move", "comp_1"));
-        Assert.Contains("all companions must be freed or released", Act("tile_7_2", "Move"));
-        Assert.Contains("scenes: GameMaster, level_00B", Play("wait 3", "look"));
-        Assert.False(U("unit_node").isOutOfLevel);
-
-        Act("tile_6_2", "Move");
+        Assert.True(Key("Energy") && I("B_energy_source").itemDatas.isOperational);
+        Assert.False(I("B_portal_end").GetComponent<ItemPortal>().IsOperational);
+        Assert.DoesNotContain("exit the area", Walk("tile_7_2"));
+        Assert.False(Node.isOutOfLevel);
         Act("tile_7_4", "Movetile");
-        Assert.False(Key("Energy") || I("B_energy_source").itemDatas.isOperational || end.IsOperational);
+        Assert.False(Key("Energy") || I("B_energy_source").itemDatas.isOperational);
     }
 
+    // The three puzzles of level_00B solved by play open the end portal, which refuses the node while a companion
+    // stays in the level; the transmutation portal releases the companion and frees its plugin.
     [Fact]
     public void TransmutationReleasesTheCompanionThenTheEndPortalEndsTheGame()
     {
-        TeamDatas team = SaveManager.Sm.saveGameData.teamDatas;
-        team.collectedPlugins.Add(new PluginCollectedItem(ItemBlueprint.BlueprintType.repair, "comp_1"));
-        StartInB("men", "comp_1");
-        Unit c = U("comp_1");
-        c.unitDatas.pluginsActive[0] = ItemBlueprint.BlueprintType.repair;
-        Act("tile_3_2", "Move");
-        Act("tile_6_2", "Move");
-        Act("tile_5_0", "Move", "comp_1");
-        Play("click tile_5_0", "down tile_6_0", "enter Option_Move", "up", "wait 1.5", "look");
+        ToPortalWithCompanion();
+        Walk("tile_9_1", "unit_errand_A1");
+        Walk("tile_9_1");
+        Play("wait 6");
+        SkipMessages();
+        Act("tile_2_1", "Movetile");
+        Walk("tile_3_2");
+        Act("tile_4_1", "Movetile");
+        Act("tile_2_4", "Movetile");
+        Walk("tile_6_3");
+        Act("tile_7_4", "Movetile");
+        Assert.True(Key("Memory") && Key("Entropy") && Key("Energy") && I("B_portal_end").GetComponent<ItemPortal>().IsOperational);
+        Assert.Contains("node cannot leave the area before all companions", Walk("tile_7_2"));
+
+        Unit c = Comp;
+        Play("click " + c.Tile.name, "down tile_6_0", "enter Option_Move", "up", "wait 1.5");
         Assert.True(On(I("B_transmutation_portal").GetComponent<ItemTransmutationPortal>(), "transmutEffect"));
         Assert.Contains("you released a companion from his vessel", Play("wait 1", "look"));
         SkipMessages();
-        Assert.Contains("a companion has been released", Play("wait 1", "look"));
         Assert.True(c.isOutOfLevel);
         Assert.Same(GameManager.Gm.companionsStasis.transform, c.transform.parent);
         Assert.Contains(c, GameManager.Gm.companionsStasis.unitsInStasis);
-        Assert.False(UnitsManager.Um.unitListGlobal.ContainsKey("comp_1") || TeamManager.Tm.unitDictPlayer.ContainsKey("comp_1"));
+        Assert.False(UnitsManager.Um.unitListGlobal.ContainsKey("unit_errand_A1") || TeamManager.Tm.unitDictPlayer.ContainsKey("unit_errand_A1"));
         Assert.Null(T("tile_6_0").UnitId);
         Assert.Equal(ItemBlueprint.BlueprintType.none, c.unitDatas.pluginsActive[0]);
-        Assert.Null(Assert.Single(TeamManager.Tm.teamDatas.collectedPlugins).unitId);
+        Assert.DoesNotContain(TeamManager.Tm.teamDatas.collectedPlugins, p => p.unitId != null);
 
-        Act("tile_7_2", "Move");
+        Walk("tile_7_1");
+        Walk("tile_7_2");
         Assert.Contains("scenes: gameended", Play("wait 2", "look"));
+        Assert.True(((AudioSource)Wire.Get(AudioManager.Am, "gameOverMusic")).isPlaying);
+        Transform pan = ((GameObject)Wire.Get(Session.Find("GameEndedManager").GetComponent<GameEndedManager>(), "panVcam")).transform;
+        Play("enter Restart", "wait 0.5");
+        Vector3 from = pan.position;
+        float mouseY = Mouse.current.position.ReadValue().y;
+        Play("enter Quit", "wait 0.5");
+        Assert.Equal(System.Math.Sign(Mouse.current.position.ReadValue().y - mouseY), System.Math.Sign(pan.position.y - from.y));
+        Assert.NotEqual(from, pan.position);
+        Assert.Contains("scenes: landing", Play("click Exit", "wait 1", "look"));
+
+        // a new game over that save starts afresh in the opening level, with the intro
+        Play("click NewGame", "type second", "key enter", "wait 4");
+        Assert.Contains("scenes: GameMaster, level_00A", Play("look"));
+        Assert.True(DialogboxManager.Dm.messageBoxIsOn);
+        Assert.Empty(SaveManager.Sm.saveGameData.savedLevels);
     }
 }

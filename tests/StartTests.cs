@@ -66,51 +66,42 @@ public class StartTests : GameTest
         Assert.StartsWith("controls", logs[4]);
     }
 
-    // A save that holds a level continues where it was left, without the intro; the game-over
-    // scene's Restart goes back there; the game-ended scene's Exit goes to the landing screen.
+    // The lone node walks into the sentry's view beyond the door: a hit each down time (3 s) until game over.
+    // The game-over scene's Restart takes the save up again, Exit goes to the landing screen, Quit ends the program.
     [Fact]
-    public void ContinueAndGameOverGoBackToTheLastLevel()
+    public void TheSentryShootsTheLoneNodeEachDownTimeUntilGameOver()
     {
         NewGame();
-        MasterManager.Mm.GotoLevel("level_00B");
-        Play("wait 7");
-        Restart();
-        Play("click Load", "wait 5");
-        Assert.Contains("scenes: GameMaster, level_00B", Play("look"));
-        Assert.False(DialogboxManager.Dm.messageBoxIsOn);
-        CanvasGroup fader = (CanvasGroup)Wire.Get(MasterManager.Mm, "faderCanvasGroup");
-        Assert.True(fader.alpha == 0f && !fader.blocksRaycasts);
+        foreach (string button in new[] { "Restart", "Exit", "Quit" })
+        {
+            foreach (string t in new[] { "tile_2_2", "tile_3_3", "tile_4_2" }) Walk(t);
+            Play("down tile_7_3", "enter Option_Move", "up", "wait 0.9");
+            for (int hp = 3; hp > 0; hp--)
+            {
+                Assert.Equal(hp, Node.unitDatas.structureCur);
+                Play("wait 0.6");
+                if (hp > 1) Assert.True(Node.unitDatas.structureCur == hp - 1 && Said("302"));
+                Play("wait 2.4");
+            }
+            Assert.Contains("scenes: gameover", Play("look"));
+            Assert.True(((AudioSource)Wire.Get(AudioManager.Am, "gameOverMusic")).isPlaying);
+            Transform pan = ((GameObject)Wire.Get(Session.Find("GameOverManager").GetComponent<GameOverManager>(), "panVcam")).transform;
+            Play("enter Restart", "wait 0.5");
+            Vector3 from = pan.position;
+            float mouseY = Mouse.current.position.ReadValue().y;
+            Play("enter Quit", "wait 0.5");
+            Assert.Equal(System.Math.Sign(Mouse.current.position.ReadValue().y - mouseY), System.Math.Sign(pan.position.y - from.y));
+            Assert.NotEqual(from, pan.position);
 
-        MasterManager.Mm.GameOver();
-        Assert.Contains("scenes: gameover", Play("wait 1", "look"));
-        Assert.True(((AudioSource)Wire.Get(AudioManager.Am, "gameOverMusic")).isPlaying);
-        PanFollowsMouse("GameOverManager");
-        Play("click Restart", "wait 5");
-        Assert.Contains("scenes: GameMaster, level_00B", Play("look"));
-        Assert.False(DialogboxManager.Dm.messageBoxIsOn);
-
-        MasterManager.Mm.GameEnded();
-        Assert.Contains("scenes: gameended", Play("wait 3", "look"));
-        PanFollowsMouse("GameEndedManager");
-        Assert.True(((AudioSource)Wire.Get(AudioManager.Am, "gameOverMusic")).isPlaying);
-        Assert.Contains("scenes: landing", Play("click Exit", "wait 1", "look"));
-
-        // a new game over that save starts afresh in the opening level, with the intro
-        Play("click NewGame", "type second", "key enter", "wait 4");
-        Assert.Contains("scenes: GameMaster, level_00A", Play("look"));
-        Assert.True(DialogboxManager.Dm.messageBoxIsOn);
-        Assert.Empty(SaveManager.Sm.saveGameData.savedLevels);
-    }
-
-    void PanFollowsMouse(string manager)
-    {
-        Transform pan = ((GameObject)Wire.Get(Session.Find(manager).GetComponent<MonoBehaviour>(), "panVcam")).transform;
-        Play("enter Restart", "wait 0.5");
-        Vector3 from = pan.position;
-        float mouseY = Mouse.current.position.ReadValue().y;
-        Play("enter Quit", "wait 0.5");
-        Assert.Equal(System.Math.Sign(Mouse.current.position.ReadValue().y - mouseY), System.Math.Sign(pan.position.y - from.y));
-        Assert.NotEqual(from, pan.position);
+            string s = Play("click " + button, "wait 2", "look");
+            if (button == "Quit") break;
+            Assert.Contains(button == "Restart" ? "scenes: GameMaster, level_00A" : "scenes: landing", s);
+            if (button == "Exit") Play("click Load");
+            Play("wait 3");
+            SkipMessages();
+            Play("wait 2");
+        }
+        Assert.True(session.Ended);
     }
 
     [Fact]
