@@ -39,6 +39,8 @@ public class LevelExitTests : GameTest
         Play("down tile_9_1", "enter Option_Move", "up", "wait 1.5");
         Assert.True(On(portal, "portalEffect"));
         Assert.Contains("node have exit the area", Play("wait 0.5", "look"));
+        Play("wait 1");
+        Assert.Empty(T("tile_8_2").tileActions);
         Assert.Contains("scenes: GameMaster, level_00B", Play("wait 6", "look"));
         SkipMessages();
         Assert.Contains(Comp.Tile, Node.Tile.neighbours);

@@ -29,6 +29,7 @@ public class LevelTests : GameTest
         Assert.Same(T("tile_0_2"), Node.Tile);
         Assert.Equal("unit_node", T("tile_0_2").UnitId);
         Assert.Equal(0, Num(Node));
+        Assert.Equal(-1, Num(Sentry));
         Assert.Equal("20", ((TMPro.TextMeshProUGUI)Wire.Get(CanvasManager.Can.uiRessourcesAmount, "totalResource")).text);
         foreach (Unit u in UnitsManager.Um.unitListGlobal.Values) Assert.NotNull(u.scanCard);
         Assert.Same(Node, GameManager.Gm.selectedUnit);
@@ -125,6 +126,13 @@ public class LevelTests : GameTest
         SkipMessages();
         Play("wait 1");
         Assert.Equal(Comp.Tile.transform.position, Comp.transform.position);
+
+        // a companion out of reach (no map of these levels strands one) is disbanded
+        Comp.Tile = T("tile_4_0");
+        Walk("tile_1_5");
+        Assert.False(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_errand_A1"));
+        Assert.Equal(Unit.UnitFaction.neutral, Comp.unitDatas.unitFaction);
+        Assert.Equal(-1, Num(Comp));
     }
 
     [Fact]

@@ -92,6 +92,7 @@ public class StartTests : GameTest
             Play("enter Quit", "wait 0.5");
             Assert.Equal(System.Math.Sign(Mouse.current.position.ReadValue().y - mouseY), System.Math.Sign(pan.position.y - from.y));
             Assert.NotEqual(from, pan.position);
+            Assert.False(((AudioSource)Wire.Get(AudioManager.Am, "textPrompt")).isPlaying);
 
             string s = Play("click " + button, "wait 2", "look");
             if (button == "Quit") break;
