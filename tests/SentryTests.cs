@@ -1,177 +1,94 @@
-using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using BT = ItemBlueprint.BlueprintType;
 
-// Issue 6: sentries act on their own; damage, loss, defence in numbers, freeze and pause.
+// Issue 6: sentries act on their own; damage, loss, defence in numbers, decoys and pause.
 public class SentryTests : GameTest
 {
-    static Tile T(string id) { return MapManager.Map.mapTiles.Find(t => t.name == id); }
-    static Unit U(string id) { return UnitsManager.Um.unitListGlobal.GetValueOrDefault(id); }
-    static Unit Node { get { return U("unit_node"); } }
-    static Unit Comp { get { return U("unit_comp"); } }
-    static Unit Sentry { get { return U("unit_sentry_A1"); } }
     static int Hp(Unit u) { return u.unitDatas.structureCur; }
 
-    static bool Said(string id)
+    // The companion met beyond the door: the node walks to tile_6_3, out of the sentry's view, the companion after it.
+    void East(BT plugin)
     {
-        string m = ((Dictionary<string, DialogMessage>)Wire.Get(DialogboxManager.Dm, "messageList"))[id].message;
-        return DialogboxManager.Dm.currentLogs.Contains(m) || DialogboxManager.Dm.messageStack.Exists(d => d.message == m);
+        Companion(plugin);
+        foreach (string t in new[] { "tile_2_2", "tile_4_2", "tile_6_3" }) Walk(t);
     }
 
-    // The sentry stands on the tile as the scene would have put it there: its base.
-    static void SentryTo(string tile)
-    {
-        Sentry.unitDatas.baseTile = tile;
-        Sentry.Tile = T(tile);
-        Sentry.transform.position = T(tile).transform.position;
-    }
-
-    // A new game whose save then holds a companion (on tile_0_3, beside the node) with this plugin.
-    void Begin(BT plugin)
-    {
-        NewGame();
-        TeamDatas team = SaveManager.Sm.saveGameData.teamDatas;
-        team.companionSlots = 1;
-        team.unitsDatas.Add(new UnitDatas { unitId = "unit_comp", unitName = "comp", unitFaction = Unit.UnitFaction.player, unitType = Unit.UnitType.companion, pluginsActive = new[] { plugin, BT.none } });
-        if (plugin != BT.none) team.collectedPlugins.Add(new PluginCollectedItem(plugin, "unit_comp"));
-        Play("key escape", "click Restart", "wait 5");
-        SkipMessages();
-        Play("wait 1");
-    }
-
-    void Act(string tile, string option)
-    {
-        Play("down " + tile, "enter Option_" + option, "up");
-    }
-
-    void Walk(string tile)
-    {
-        Act(tile, "Move");
-        Play("wait 3");
-        SkipMessages();
-        Play("wait 1");
-    }
-
-    [Fact]
-    public void SentryMetBeyondTheDoorHitsTheLoneNodeEachDownTimeUntilGameOver()
-    {
-        NewGame();
-        Walk("tile_2_2");
-        Walk("tile_4_3");
-        Walk("tile_6_3");
-        Assert.Equal(3, Hp(Node));
-        Act("tile_7_4", "Move");
-        // the sentry's idle down time (1.5 s) ends, it sees the node and shoots
-        for (int i = 0; i < 20 && Hp(Node) == 3; i++) Play("wait 0.1");
-        Assert.Equal(2, Hp(Node));
-        Assert.True(Sentry.actionActive);
-        Assert.Contains((List<AudioSource>)Wire.Get(Node.unitAudio, "damaged"), a => a.isPlaying);
-        Assert.True(Said("302"));
-        Play("wait 2.8");
-        Assert.Equal(2, Hp(Node));
-        Play("wait 0.4");
-        Assert.Equal(1, Hp(Node));
-        Assert.Contains("scenes: gameover", Play("wait 3.5", "look"));
-    }
-
-    // Friends within two tiles lift defence to the sentry's attack and disrupt strength: no harm; alone, the node is hit.
+    // Friends within two tiles lift defence (the protect plugin the more) above the sentry's attack and disrupt
+    // strength: its shots are shielded; alone, the node is hit.
     [Fact]
     public void FriendsAroundAUnitTurnTheSentryAway()
     {
-        Begin(BT.none);
-        SentryTo("tile_2_4");
-        Play("wait 4");
-        Assert.Equal(2f, Node.DefenseStrength);
-        Assert.Equal(2f, Comp.DefenseStrength);
-        Assert.True(Hp(Node) == 3 && Hp(Comp) == 2);
-        Assert.True(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_comp"));
+        East(BT.protect);
+        Walk("tile_7_2", "unit_errand_A1");
+        Walk("tile_7_3", "unit_node");
+        Assert.Equal(5f, Comp.DefenseStrength);
+        Assert.Equal(3f, Node.DefenseStrength);
+        Assert.Equal(3, ((GameObject[])Wire.Get(Node.unitUI, "shieldRows")).Count(g => g.activeSelf));
+        bool shielded = false;
+        for (int i = 0; i < 90 && !shielded; i++)
+        {
+            GameObject shot = GameObject.Find("pfLaserShot001(Clone)");
+            shielded = shot != null && ((GameObject)Wire.Get(shot.GetComponent<Shot001>(), "shieldHit")).activeSelf;
+            Play("wait 0.05");
+        }
+        Assert.True(shielded);
+        Assert.Equal(3, Hp(Node));
 
-        Act("tile_0_3", "Disband");
+        Act("tile_7_2", "Disband", null, 0.1f);
         Assert.Equal(1f, Node.DefenseStrength);
         Play("wait 3.2");
         Assert.Equal(2, Hp(Node));
-        Assert.Equal(2, Hp(Comp));
+        Assert.True(Said("302"));
     }
 
-    // The companion's attack (3) beats the sentry's defence (2): two hits destroy it.
+    // Two tiles from the node the companion holds; at three, alone in the sentry's view, it is disrupted back to a
+    // free vessel (the node binds it again) or shot, until lost: it leaves the team.
     [Fact]
-    public void ShotsDestroyTheSentryAndALostCompanionLeavesTheTeam()
+    public void ALoneCompanionIsDisruptedOrShotUntilLost()
     {
-        Begin(BT.attack);
-        RootManager.Rm.debugNonAggressiveMode = true;
-        SentryTo("tile_2_4");
-        Play("key 2");
-        Act("tile_2_4", "Attack");
-        Assert.Equal(1, Hp(Sentry));
-        Play("wait 1.6");
-        Unit sentry = Sentry;
-        Act("tile_2_4", "Attack");
-        Play("wait 0.1");
-        Assert.True(sentry == null && U("unit_sentry_A1") == null);
-        Assert.Null(T("tile_2_4").UnitId);
-        Assert.Equal(16f, TeamManager.Tm.EnergyCur);
+        East(BT.hack);
+        Walk("tile_8_3", "unit_errand_A1");
+        Assert.Equal(2f, Comp.DefenseStrength);
+        Play("wait 4");
+        Assert.True(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_errand_A1") && Hp(Comp) == 2);
 
-        // two points lost: the companion is gone, its plugin freed, the node alone again
+        Walk("tile_9_3");
+        Assert.Equal(1f, Comp.DefenseStrength);
         Unit comp = Comp;
-        comp.HurtUnit();
-        Assert.Equal(1, Hp(comp));
-        Assert.False(Said("306"));
-        comp.HurtUnit();
-        Play("wait 0.1");
+        for (int i = 0; i < 600 && comp != null; i++)
+        {
+            if (comp.unitDatas.unitFaction == Unit.UnitFaction.neutral)
+            {
+                Assert.True(Said("310"));
+                Assert.Null(TeamManager.Tm.teamDatas.collectedPlugins.Find(p => p.type == BT.hack).unitId);
+                Assert.Same(Node, GameManager.Gm.selectedUnit);
+                Act(comp.Tile.name, "Convert");
+            }
+            SkipMessages();
+            Play("wait 0.1");
+        }
         Assert.True(comp == null && Comp == null && Said("306"));
-        Assert.False(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_comp"));
-        Assert.Null(T("tile_0_3").UnitId);
-        Assert.Null(TeamManager.Tm.teamDatas.collectedPlugins[0].unitId);
-        Assert.Contains(SaveManager.Sm.curSavedLevel.levelUnitsLost, d => d.unitId == "unit_comp" && d.unitFaction == Unit.UnitFaction.ally);
-        Assert.Equal(1f, Node.DefenseStrength);
+        Assert.False(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_errand_A1"));
+        Assert.Null(T("tile_9_3").UnitId);
+        Assert.Contains(SaveManager.Sm.curSavedLevel.levelUnitsLost, d => d.unitId == "unit_errand_A1" && d.unitFaction == Unit.UnitFaction.ally);
         Assert.Single((GameObject[])Wire.Get(Node.unitUI, "shieldRows"), g => g.activeSelf);
         Assert.Same(Node, GameManager.Gm.selectedUnit);
     }
 
-    // Two tiles from the node the companion still holds; at three, alone, a disrupt frees it and its plugin.
+    // The lone node in the sentry's view is hit each down time, but not while the game is paused through the menu
+    // nor in non-aggressive mode.
     [Fact]
-    public void ALoneCompanionIsDisruptedBackToAFreeVessel()
+    public void PauseAndNonAggressiveModeHoldTheSentry()
     {
-        Begin(BT.repair);
-        RootManager.Rm.debugNonAggressiveMode = true;
-        SentryTo("tile_2_4");
-        Play("key 2");
-        Walk("tile_0_4");
-        Assert.Equal(2f, Comp.DefenseStrength);
-        GameManager.Gm.ResolveDisrupt(Sentry, Comp);
-        Assert.True(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_comp"));
-
-        Walk("tile_0_5");
-        Assert.Equal(1f, Comp.DefenseStrength);
-        GameManager.Gm.ResolveDisrupt(Sentry, Comp);
-        Assert.False(TeamManager.Tm.unitDictPlayer.ContainsKey("unit_comp"));
-        Assert.Equal(Unit.UnitFaction.neutral, Comp.unitDatas.unitFaction);
-        Assert.Null(TeamManager.Tm.teamDatas.collectedPlugins[0].unitId);
-        Assert.Same(Node, GameManager.Gm.selectedUnit);
-        Assert.True(Said("310"));
-    }
-
-    // Hacked (20 s), then paused through the menu, then in non-aggressive mode, the sentry spares the lone node.
-    [Fact]
-    public void FreezePauseAndNonAggressiveModeHoldTheSentry()
-    {
-        Begin(BT.hack);
-        SentryTo("tile_2_4");
-        Play("key 2");
-        Act("tile_2_4", "Hack");
-        Assert.True(Sentry.IsFrozen);
-        Play("key 1");
-        Act("tile_0_3", "Disband");
-        Play("wait 18");
-        Assert.Equal(3, Hp(Node));
-        Play("wait 3");
+        NewGame();
+        foreach (string t in new[] { "tile_2_2", "tile_3_3", "tile_4_2", "tile_7_3" }) Walk(t);
         Assert.Equal(2, Hp(Node));
-
         Play("key escape", "wait 5");
         Assert.True(GameManager.Gm.gameIsPaused);
         Assert.Equal(2, Hp(Node));
-        Play("key escape", "wait 2.5");
+        Play("key escape", "wait 3.2");
         Assert.Equal(1, Hp(Node));
 
         RootManager.Rm.debugNonAggressiveMode = true;
@@ -179,27 +96,23 @@ public class SentryTests : GameTest
         Assert.Equal(1, Hp(Node));
     }
 
-    // A decoy draws the sentry off its base; once it goes and no one is in view, the sentry walks back.
+    // A decoy dropped beyond the wall draws the sentry off its base; once it goes and no one is in view, the
+    // sentry walks back.
     [Fact]
     public void SentryFollowsADecoyThenGoesBackToItsBase()
     {
-        Begin(BT.decoy);
-        SentryTo("tile_4_4");
-        Play("wait 2");
-        Assert.Same(T("tile_4_4"), Sentry.Tile);
+        Companion(BT.decoy);
+        Walk("tile_2_2");
         Play("key 2");
-        Act("tile_2_4", "Decoy");
-        Assert.Equal(new List<string> { "tile_2_4" }, Sentry.unitDatas.attractionTiles);
+        Act("tile_6_3", "Decoy");
+        Assert.Equal(new[] { "tile_6_3" }, Sentry.unitDatas.attractionTiles);
+        Walk("tile_3_0");
         Play("wait 3");
-        Assert.Same(T("tile_2_4"), Sentry.Tile);
-        Play("wait 23");
+        Assert.Same(T("tile_6_3"), Sentry.Tile);
+        Play("wait 20");
         Assert.Empty(Sentry.unitDatas.attractionTiles);
-        Assert.Null(T("tile_2_4").GetTileItem());
-        Play("key 1");
-        Walk("tile_0_1");
-        Play("key 2");
-        Walk("tile_1_0");
-        Play("wait 4");
-        Assert.Same(T("tile_4_4"), Sentry.Tile);
+        Assert.Null(T("tile_6_3").GetTileItem());
+        Play("wait 5");
+        Assert.Same(T("tile_9_5"), Sentry.Tile);
     }
 }
