@@ -9,13 +9,6 @@ public class ActionTests : GameTest
 {
     static float Energy { get { return TeamManager.Tm.EnergyCur; } }
 
-    // The plugin fitted on the one companion through the config panel.
-    void Fit(BT p)
-    {
-        string entry = "ConfigPluginsCont/#" + TeamManager.Tm.teamDatas.collectedPlugins.FindAll(c => string.IsNullOrEmpty(c.unitId)).FindIndex(c => c.type == p);
-        Play("key c", "wait 0.5", "click " + entry, "click " + entry + "/PluginForAssignList/#0", "key escape", "wait 0.5");
-    }
-
     // The node picks the movetile upgrade (energy filled at the resource point beside) and moves the blue tiles
     // until the energy left is the cost: then refused.
     [Fact]

@@ -77,11 +77,14 @@ public abstract class GameTest : IDisposable
         Walk("tile_1_1");
         if (Array.IndexOf(plugins, BT.attack) >= 0) Walk("tile_2_1");
         Act("tile_3_1", "Convert");
-        foreach (BT p in plugins)
-        {
-            string entry = "ConfigPluginsCont/#" + TeamManager.Tm.teamDatas.collectedPlugins.FindAll(c => string.IsNullOrEmpty(c.unitId)).FindIndex(c => c.type == p);
-            Play("key c", "wait 0.5", "click " + entry, "click " + entry + "/PluginForAssignList/#0", "key escape", "wait 0.5");
-        }
+        foreach (BT p in plugins) Fit(p);
+    }
+
+    // The plugin fitted, through the config panel, to the first companion with a free slot.
+    protected void Fit(BT p)
+    {
+        string entry = "ConfigPluginsCont/#" + TeamManager.Tm.teamDatas.collectedPlugins.FindAll(c => string.IsNullOrEmpty(c.unitId)).FindIndex(c => c.type == p);
+        Play("key c", "wait 0.5", "click " + entry, "click " + entry + "/PluginForAssignList/#0", "key escape", "wait 0.5");
     }
 
     // The node alone from the west of level_00A to level_00B: the key, the movetile upgrade (and the decoy plugin),
