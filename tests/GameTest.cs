@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
+using UnityEngine;
+using UnityEngine.InputSystem;
 using Xunit;
 using BT = ItemBlueprint.BlueprintType;
 
@@ -95,6 +97,19 @@ public abstract class GameTest : IDisposable
         Play("wait 6");
         SkipMessages();
         Play("wait 1");
+    }
+
+    // The end screen (game over or game ended) plays its music and its pan camera follows the mouse.
+    protected void EndScreenFollowsTheMouse<TManager>() where TManager : MonoBehaviour
+    {
+        Assert.True(((AudioSource)Wire.Get(AudioManager.Am, "gameOverMusic")).isPlaying);
+        Transform pan = ((GameObject)Wire.Get(Session.Find(typeof(TManager).Name).GetComponent<TManager>(), "panVcam")).transform;
+        Play("enter Restart", "wait 0.5");
+        Vector3 from = pan.position;
+        float mouseY = Mouse.current.position.ReadValue().y;
+        Play("enter Quit", "wait 0.5");
+        Assert.Equal(Math.Sign(Mouse.current.position.ReadValue().y - mouseY), Math.Sign(pan.position.y - from.y));
+        Assert.NotEqual(from, pan.position);
     }
 
     public void Dispose()

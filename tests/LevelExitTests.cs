@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 // Issue 8: leaving a level by its portals, saving between levels, the towers and sources of level_00B, the end.
@@ -201,14 +200,7 @@ public class LevelExitTests : GameTest
         Walk("tile_7_1");
         Walk("tile_7_2");
         Assert.Contains("scenes: gameended", Play("wait 2", "look"));
-        Assert.True(((AudioSource)Wire.Get(AudioManager.Am, "gameOverMusic")).isPlaying);
-        Transform pan = ((GameObject)Wire.Get(Session.Find("GameEndedManager").GetComponent<GameEndedManager>(), "panVcam")).transform;
-        Play("enter Restart", "wait 0.5");
-        Vector3 from = pan.position;
-        float mouseY = Mouse.current.position.ReadValue().y;
-        Play("enter Quit", "wait 0.5");
-        Assert.Equal(System.Math.Sign(Mouse.current.position.ReadValue().y - mouseY), System.Math.Sign(pan.position.y - from.y));
-        Assert.NotEqual(from, pan.position);
+        EndScreenFollowsTheMouse<GameEndedManager>();
         Assert.Contains("scenes: landing", Play("click Exit", "wait 1", "look"));
 
         // a new game over that save starts afresh in the opening level, with the intro

@@ -84,14 +84,7 @@ public class StartTests : GameTest
                 Play("wait 2.4");
             }
             Assert.Contains("scenes: gameover", Play("look"));
-            Assert.True(((AudioSource)Wire.Get(AudioManager.Am, "gameOverMusic")).isPlaying);
-            Transform pan = ((GameObject)Wire.Get(Session.Find("GameOverManager").GetComponent<GameOverManager>(), "panVcam")).transform;
-            Play("enter Restart", "wait 0.5");
-            Vector3 from = pan.position;
-            float mouseY = Mouse.current.position.ReadValue().y;
-            Play("enter Quit", "wait 0.5");
-            Assert.Equal(System.Math.Sign(Mouse.current.position.ReadValue().y - mouseY), System.Math.Sign(pan.position.y - from.y));
-            Assert.NotEqual(from, pan.position);
+            EndScreenFollowsTheMouse<GameOverManager>();
             Assert.False(((AudioSource)Wire.Get(AudioManager.Am, "textPrompt")).isPlaying);
 
             string s = Play("click " + button, "wait 2", "look");
