@@ -54,9 +54,13 @@ public class UITypeWriter : MonoBehaviour
         UIText = gameObject.GetComponent<Text>();
     }
 
+    // A typewriter gone while printing stops the sound its EndPrint would have stopped.
     void OnDestroy()
     {
-        AudioManager.Am.StopTextPrompt();
+        if (printing)
+        {
+            AudioManager.Am.StopTextPrompt();
+        }
     }
 
     // Update is called once per frame
