@@ -60,6 +60,15 @@ public class ItemTests : GameTest
         Assert.Equal(1, TeamManager.Tm.teamDatas.nodeUpgradeMoveTile);
     }
 
+    // A companion fitted with the gather plugin gathers at twice the rate.
+    [Fact]
+    public void GatherPluginDoublesTheRate()
+    {
+        Companion(ItemBlueprint.BlueprintType.gather);
+        Walk("tile_2_2", "unit_errand_A1");
+        Assert.Equal(2f, (float)Wire.Get(I("A_ressource").GetComponent<ItemRessources>(), "gatherRate"));
+    }
+
     [Fact]
     public void GatheringFillsEnergyAndStopsWhenLeaving()
     {
