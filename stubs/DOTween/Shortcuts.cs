@@ -94,7 +94,7 @@ namespace DG.Tweening
             return TweenManager.Register(tw);
         }
 
-        public static Tweener DOText(this TMP_Text target, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
+        public static Tweener DOText(this TMP_Text target, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None)
         {
             return Text(() => target.text, x => target.text = x, endValue, duration, scrambleMode, target);
         }
