@@ -532,6 +532,8 @@ public class DialogboxManager : MonoBehaviour
 
     void FadeMessageCanvasIn()
     {
+        // A fade-out still running would hide the new box when it completes.
+        messageCanvasGp.DOKill();
         CanvasManager.Can.FadeHud(true);
 
         messagebox.SetActive(true);

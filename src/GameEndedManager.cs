@@ -44,11 +44,11 @@ public class GameEndedManager : MonoBehaviour
 
         if (panVcam.activeSelf)
         {
-            // The mouse position divided by the scaled reference size gives 0 to 1 across the
-            // canvas; subtracting 0.5 centres it. With amplitude 1, the mouse at the right edge
+            // The mouse position divided by the screen size gives 0 to 1 across the screen;
+            // subtracting 0.5 centres it. With amplitude 1, the mouse at the right edge
             // gives +0.5 on x.
-            xDist = (Mouse.current.position.ReadValue().x / (mainCanvasScaler.referenceResolution.x * mainCanvas.scaleFactor)) - 0.5f;
-            yDist = (Mouse.current.position.ReadValue().y / (mainCanvasScaler.referenceResolution.y * mainCanvas.scaleFactor)) - 0.5f;
+            xDist = (Mouse.current.position.ReadValue().x / Screen.width) - 0.5f;
+            yDist = (Mouse.current.position.ReadValue().y / Screen.height) - 0.5f;
             panVcamTargetPosition = new Vector3(panVcamDefaultPosition.x + (xDist) * panVacmAmplitude, panVcamDefaultPosition.y + (yDist) * panVacmAmplitude, panVcamDefaultPosition.z);
 
 

@@ -43,11 +43,11 @@ public class GameOverManager : MonoBehaviour
         if (!panVcam.activeSelf && uiStarted) { panVcam.SetActive(true); }
         if (panVcam.activeSelf)
         {
-            // Mouse pixels over the canvas size in pixels gives 0..1 across the screen;
+            // Mouse pixels over the screen size in pixels gives 0..1 across the screen;
             // subtracting 0.5 centres it, so the camera sits at its default when the mouse is
             // mid-screen.
-            xDist = Mouse.current.position.ReadValue().x / (mainCanvasScaler.referenceResolution.x * mainCanvas.scaleFactor);
-            yDist = Mouse.current.position.ReadValue().y / (mainCanvasScaler.referenceResolution.y * mainCanvas.scaleFactor);
+            xDist = Mouse.current.position.ReadValue().x / Screen.width;
+            yDist = Mouse.current.position.ReadValue().y / Screen.height;
             xDist -= 0.5f;
             yDist -= 0.5f;
 

@@ -16,9 +16,8 @@ public class ItemFlower : MonoBehaviour {
     }
 
     void Start() {
-        // The target is taken in world Y at Start, but DOLocalMoveY applies it as a local value,
-        // so a parent offset shifts the end height.
-        targetY = transform.position.y + 1;
+        // Taken in local Y, as DOLocalMoveY applies it.
+        targetY = transform.localPosition.y + 1;
     }
 
     public void ActiveStateAnim() {

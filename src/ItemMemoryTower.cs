@@ -91,6 +91,9 @@ public class ItemMemoryTower : MonoBehaviour {
             rotatingLightOn.SetActive(false);
             towerIsActive = false;
             topLight.SetActive(false);
+            foreach (GameObject lgt in lights) {
+                lgt.SetActive(false);
+            }
             SaveManager.Sm.GetGlobalDataItem("mainKeyActiveMemory").isActive = false;
             exitPortal.CheckOperationalState();
         }

@@ -82,6 +82,8 @@ public class ItemPortal : MonoBehaviour {
     /// </summary>
     void InitPulse() {
         if (toLevelDisplayNamePulse) {
+            // One loop at a time: a loop started before is ended here.
+            pulseTween.Kill();
             pulseTween = toLevelDisplayNameCanvasGroup.DOFade(0.2f, 0.2f).SetEase(Ease.OutCubic).OnComplete(UnPulse);
         }
     }
@@ -93,7 +95,8 @@ public class ItemPortal : MonoBehaviour {
     public void TiggerPortalEffect() {
         // Reset the effect first so a retrigger restarts it from the beginning.
         portalEffect.SetActive(false);
-        StartCoroutine(PortalEffetTimeline());
+        StopCoroutine("PortalEffetTimeline");
+        StartCoroutine("PortalEffetTimeline");
     }
 
     IEnumerator PortalEffetTimeline() {

@@ -59,7 +59,7 @@ public class ItemRessources : MonoBehaviour {
                     if (enemyLookAtTween != null) {
                         enemyLookAtTween.Kill();
                     }
-                    enemyLookAtTween = failedPsTransform.DOLookAt(Vector3.up, 0.1f, AxisConstraint.None).SetEase(Ease.InOutSine);
+                    enemyLookAtTween = failedPsTransform.DOLookAt(failedPsTransform.position + Vector3.up, 0.1f, AxisConstraint.None).SetEase(Ease.InOutSine);
                 } else if (dti.dist <= influenceDistance) {
                     if (enemyLookAtTween != null) {
                         enemyLookAtTween.Kill();
@@ -153,8 +153,9 @@ public class ItemRessources : MonoBehaviour {
         bool fullEnergyHasPrompted = false;
         bool emptyEnergyHasPrompted = false;
         while (true) {
-            // Loop delay shrinks with rate and factor: 0.3/(1×0.5) = 0.6 s. A factor of 0 gives an
-            // infinite wait, which halts collection.
+            // Loop delay shrinks with rate and factor: 0.3/(1×0.5) = 0.6 s. A factor of 0 holds
+            // collection until the enemy leaves.
+            while (surroundingFactor == 0) { yield return null; }
             yield return new WaitForSeconds(collectLoopDelay / (gatherRate * surroundingFactor));
 
             if (GameManager.Gm.gameIsPaused == false) {

@@ -12,7 +12,9 @@ public class ItemTransmutationPortal : MonoBehaviour {
 
     public void TiggerTransmutEffect() {
         transmutEffect.SetActive(false);
-        // Started by name, so renaming the coroutine breaks this call without a compile error.
+        // Started by name, so renaming the coroutine breaks this call without a compile error. The
+        // timeline of an earlier trigger is stopped, else it would end the new effect early.
+        StopCoroutine("TransmutEffetTimeline");
         StartCoroutine("TransmutEffetTimeline");
     }
 

@@ -83,8 +83,7 @@ public class LandingManager : MonoBehaviour
         // Taken from the scene at start, overwriting the inspector value, so the pan centres on
         // where the camera was placed.
         panVcamDefaultPosition = panVcam.transform.position;
-        // The inspector scaler is replaced by the one on mainCanvas, which the pan maths in Update
-        // relies on.
+        // The inspector scaler is replaced by the one on mainCanvas.
         mainCanvasScaler = mainCanvas.GetComponent<CanvasScaler>();
         // Starting fully opaque and fading to 0 reveals the screen over fadeDuration seconds while
         // blocking clicks.
@@ -115,8 +114,8 @@ public class LandingManager : MonoBehaviour
         {
             // Same mapping as the game-over screen: mouse mid-screen gives 0 offset, edges give
             // plus or minus half the amplitude.
-            xDist = Mouse.current.position.ReadValue().x / (mainCanvasScaler.referenceResolution.x * mainCanvas.scaleFactor);
-            yDist = Mouse.current.position.ReadValue().y / (mainCanvasScaler.referenceResolution.y * mainCanvas.scaleFactor);
+            xDist = Mouse.current.position.ReadValue().x / Screen.width;
+            yDist = Mouse.current.position.ReadValue().y / Screen.height;
             xDist -= 0.5f;
             yDist -= 0.5f;
 

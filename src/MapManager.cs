@@ -135,7 +135,7 @@ public class MapManager : MonoBehaviour {
 	}
 
 	int TileDistHeuristic (Vector3 a, Vector3 b) {
-		return (int) Mathf.Floor(Vector3.Distance (a, b));
+		return (int) Mathf.Floor(Vector3.Distance (a, b) / 1.8f);
 	}
 
 	public float StepCheck (Tile a, Tile b) {
@@ -257,8 +257,8 @@ public class MapManager : MonoBehaviour {
                         tileDistAbs[nb] = tileDistAbsNew;
 						tilePrev [nb] = curTile;
 
-						// The heuristic is the floored straight-line distance, which does not
-						// change the stored dist, only queue order.
+						// The heuristic is the floored straight-line distance in rows (1.8 apart, the
+						// farthest a step goes), which does not change the stored dist, only queue order.
 						float tileDistHeurictisc = tileDistNew + TileDistHeuristic (targetTile.desiredPosition, nb.desiredPosition);
 						pQueue.Enqueue (nb, tileDistHeurictisc);
 					}
@@ -550,8 +550,7 @@ public class MapManager : MonoBehaviour {
 
 			foreach (Tile neighbour in u.tile.neighbours)
             {
-				// A tile's cost is fixed the first time it is queued and never lowered, so
-				// weighted results can be above the true minimum.
+				// A queued tile's weighted cost is lowered when a later tile reaches it cheaper.
 				if (!GraphTileItemIsInList(visited, neighbour) && !GraphTileItemIsInList(unvisited, neighbour))
 				{
 					if (absolutePath) {
@@ -562,10 +561,17 @@ public class MapManager : MonoBehaviour {
 					}
 					unvisited.Add (new GraphTileItem (neighbour, distAlt));
 				}
+				else if (!absolutePath) {
+					GraphTileItem queued = unvisited.Find (g => g.tile == neighbour);
+					if (queued != null) {
+						queued.dist = Mathf.Min (queued.dist, distCur + StepCheck (u.tile, neighbour));
+					}
+				}
 			}
 		}
 
-		return distCur;
+		// The search can run out of tiles before it meets the target: then it is out of reach.
+		return GraphTileItemIsInList(visited, targetTile) ? distCur : -1f;
 	}
 
 	private bool GraphTileItemIsInList (List<GraphTileItem> l, Tile t) {

@@ -47,7 +47,7 @@ public class MasterManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A call made while a fade is running is dropped rather than queued.
+	/// A call made while a fade or a switch is running is dropped rather than queued.
 	/// </summary>
 	public void FadeAndLoadScene (string sceneName) {
         if (!isFading)
@@ -64,6 +64,8 @@ public class MasterManager : MonoBehaviour
 		
 		// Wait for the screen to fade out.
 		yield return StartCoroutine (Fade (1f));
+		// Still switching until the fade in ends, so a second call is dropped.
+		isFading = true;
 
 		// before unloading the current level, save level data
 		BeforeSceneUnload (sceneName); 

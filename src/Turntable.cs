@@ -32,9 +32,9 @@ public class Turntable : MonoBehaviour {
 
         if (activateIndex >= activateList.Count) { activateIndex = 0; }
 
-        // Hides the item two places back, wrapping around the list; with a list of one or two it
-        // can hide the entry it then shows.
-        int i = activateIndex - 2;
+        // Hides the item shown before, wrapping around the list; with a list of one it is the entry
+        // it then shows again.
+        int i = activateIndex - 1;
         if (i < 0) { i = activateList.Count + i; }
         activateList[i].SetActive(false);
         activateList[activateIndex].SetActive(true);

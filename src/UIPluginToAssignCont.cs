@@ -20,6 +20,9 @@ public class UIPluginToAssignCont : MonoBehaviour
         // Stops any running fade, including a hide whose OnComplete would otherwise deactivate the
         // list right after it reopens.
         canvasGroupTweener.Kill();
+        thisCanvasGroup.interactable = true;
+        // Raycasts are turned back on here because HideList turned them off.
+        thisCanvasGroup.blocksRaycasts = true;
         
         // Already shown: only fade back in; keeping the entries avoids replaying their staggered
         // appearance.
@@ -29,9 +32,6 @@ public class UIPluginToAssignCont : MonoBehaviour
         } else {
             gameObject.SetActive(true);
             thisCanvasGroup.alpha = 1f;
-            thisCanvasGroup.interactable = true;
-            // Raycasts are turned back on here because HideList turned them off.
-            thisCanvasGroup.blocksRaycasts = true;
 
 
             foreach (Transform child in gameObject.transform) {

@@ -135,6 +135,7 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
         }
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.routine == routine);
+        public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.methodName == methodName);
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
     }
 
