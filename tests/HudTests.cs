@@ -55,13 +55,16 @@ public class HudTests : GameTest
         Assert.Contains("gather resources", Shown("messageboxText"));
     }
 
-    // The action menu released off its options tells how to use it: a unique message, shown once in the game.
+    // The action menu released off its options tells how to use it: a unique message, shown once in the game. Its
+    // box shows though it opens while the intro's box still fades out.
     [Fact]
     public void PromptCardsAndUniqueMessagesAcrossLevelsAndReloads()
     {
-        NewGame();
+        Play("click NewGame", "type explorer", "key enter", "wait 4");
+        for (int i = 0; i < 60 && DialogboxManager.Dm.messageBoxIsOn; i++) Play("key space", "wait 0.05");
         Play("down tile_1_1", "up", "wait 0.5");
         Assert.True(Said("106"));
+        Assert.True(On("MessageBox") && Alpha(DialogboxManager.Dm, "messageCanvasGp") > 0.9f);
         SkipMessages();
         Assert.Contains("resources point", Walk("tile_2_2"));
         Assert.Contains("prompt: ._ collecting energy /.", Play("look"));
@@ -155,6 +158,10 @@ public class HudTests : GameTest
         Companion();
         Play("key c", "enter PluginPlaceHolder(Clone)", "wait 0.5");
         Assert.Contains("clickable: PluginToAssignCont/#1 'protect'", Play("look"));
+        // left and entered again while it fades out, the list takes clicks again
+        Play("exit PluginPlaceHolder(Clone)", "wait 0.2", "enter PluginPlaceHolder(Clone)", "wait 0.5");
+        CanvasGroup list = Session.Find("PluginPlaceHolder(Clone)/PluginToAssignCont").GetComponent<CanvasGroup>();
+        Assert.True(list.interactable && list.blocksRaycasts && list.alpha == 1f);
         Play("enter PluginPlaceHolder(Clone)/PluginToAssignCont/#0", "wait 1");
         Assert.True(On("PluginPlaceHolder(Clone)/PluginToAssignCont/#0"));
         Play("click PluginPlaceHolder(Clone)/PluginToAssignCont/#0");

@@ -99,6 +99,9 @@ public class LevelTests : GameTest
         SkipMessages();
         Play("wait 1");
         Assert.Equal(T("tile_2_2").transform.position, Node.transform.position);
+        // the path found is the cheapest, climbs counted
+        List<MapManager.GraphItem> path = MapManager.Map.GetUnitPathTo(Node, T("tile_6_0"), true);
+        Assert.Equal(7f, path[path.Count - 1].dist);
 
         Play("down tile_2_1", "up");
         Assert.Same(T("tile_2_2"), Node.Tile);
