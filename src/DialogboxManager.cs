@@ -532,8 +532,9 @@ public class DialogboxManager : MonoBehaviour
 
     void FadeMessageCanvasIn()
     {
-        // A fade-out still running would hide the new box when it completes.
+        // A fade-out or a title still running on the shared canvas would hide the new box: both end here.
         messageCanvasGp.DOKill();
+        titleboxtext.gameObject.SetActive(false);
         CanvasManager.Can.FadeHud(true);
 
         messagebox.SetActive(true);

@@ -127,8 +127,9 @@ public class SaveManager : MonoBehaviour
                 item.GetComponent<ItemMemoryTower>().CheckSymetry();
             }
         }
-        // The title shares the message box's canvas: it waits until the box (the intro) has faded out.
-        if (DialogboxManager.Dm.messageBoxIsOn)
+        // The title shares the message box's canvas: it waits until the box (the intro, or one opened
+        // while it faded out) has faded out.
+        while (DialogboxManager.Dm.messageBoxIsOn)
         {
             while (DialogboxManager.Dm.messageBoxIsOn) { yield return null; }
             yield return new WaitForSeconds(0.3f);

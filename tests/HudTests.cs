@@ -62,11 +62,16 @@ public class HudTests : GameTest
     {
         Play("click NewGame", "type explorer", "key enter", "wait 4");
         for (int i = 0; i < 60 && DialogboxManager.Dm.messageBoxIsOn; i++) Play("key space", "wait 0.05");
-        Play("down tile_1_1", "up", "wait 0.5");
+        Play("down tile_1_1", "up", "wait 4");
         Assert.True(Said("106"));
         Assert.True(On("MessageBox") && Alpha(DialogboxManager.Dm, "messageCanvasGp") > 0.9f);
         SkipMessages();
-        Assert.Contains("resources point", Walk("tile_2_2"));
+        // the resource point's box opens during the title, which it ends
+        Play("down tile_2_2", "enter Option_Move", "up", "wait 4");
+        Assert.True(On("MessageBox") && Alpha(DialogboxManager.Dm, "messageCanvasGp") > 0.9f);
+        Assert.False(Session.Find("MessageCanvas/TitleText").activeSelf);
+        Assert.Contains("resources point", SkipMessages());
+        Play("wait 0.7");
         Assert.Contains("prompt: ._ collecting energy /.", Play("look"));
         UIPromptCard card = Session.Find("PromptBoxCont").GetComponentInChildren<UIPromptCard>();
         Play("wait 4.2");
