@@ -206,12 +206,10 @@ namespace DG.Tweening
             tweens.RemoveAll(t => !t.active || t.sequence != null);
         }
 
-        // Kills the running tweens of the target; returns how many.
-        internal static int Kill(Object target)
+        // Kills the running tweens of the target.
+        internal static void Kill(Object target)
         {
-            int n = 0;
-            foreach (Tween t in tweens) if (t.active && t.sequence == null && t.hasTarget && t.target == target) { t.Stop(); n++; }
-            return n;
+            foreach (Tween t in tweens) if (t.active && t.sequence == null && t.hasTarget && t.target == target) t.Stop();
         }
 
         internal static Tweener Make<TV>(DOGetter<TV> getter, DOSetter<TV> setter, TV endValue, float duration, Func<TV, TV, float, TV> lerp, Object target)

@@ -14,7 +14,7 @@ namespace DG.Tweening
         static float Wrap(float d) { return ((d % 360) + 540) % 360 - 180; }
         static Vector3 Shortest(Vector3 from, Vector3 to) { return new Vector3(from.x + Wrap(to.x - from.x), from.y + Wrap(to.y - from.y), from.z + Wrap(to.z - from.z)); }
 
-        public static int DOKill(this Component target) { return TweenManager.Kill(target); }
+        public static void DOKill(this Component target) { TweenManager.Kill(target); }
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
         {
