@@ -4,7 +4,7 @@ using Xunit;
 using AT = UnitAction.ActionType;
 using BT = ItemBlueprint.BlueprintType;
 
-// Issue 5: the player's actions other than Move, offered per tile and chosen in the over action menu.
+// The player's actions other than Move, offered per tile and chosen in the over action menu.
 public class ActionTests : GameTest
 {
     static float Energy { get { return TeamManager.Tm.EnergyCur; } }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using BT = ItemBlueprint.BlueprintType;
 
-// Issue 9: messages, panels, team cards, plugin config, resource displays and cursors.
+// Messages, panels, team cards, plugin config, resource displays and cursors.
 public class HudTests : GameTest
 {
     static float Alpha(object o, string f) { return ((CanvasGroup)Wire.Get(o, f)).alpha; }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: what a unit meets on or next to an item's tile, energy gathering, respawn, triggers, scan cards, item reload.
+// What a unit meets on or next to an item's tile, energy gathering, respawn, triggers, scan cards, item reload.
 public class ItemTests : GameTest
 {
     static bool Shown(Item i) { return ((List<GameObject>)Wire.Get(i, "renderObjs")).TrueForAll(g => g.activeSelf); }

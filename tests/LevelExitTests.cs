@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: leaving a level by its portals, saving between levels, the towers and sources of level_00B, the end.
+// Leaving a level by its portals, saving between levels, the towers and sources of level_00B, the end.
 public class LevelExitTests : GameTest
 {
     static bool Key(string k) { return SaveManager.Sm.GetGlobalDataItem("mainKeyActive" + k).isActive; }

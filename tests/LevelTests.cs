@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: level set-up, selection, moves, link preview, visibility and camera in level_00A.
+// Level set-up, selection, moves, link preview, visibility and camera in level_00A.
 public class LevelTests : GameTest
 {
     static bool Marked(string id) { return ((GameObject)Wire.Get(T(id).tileInteract, "reachableMarker")).activeSelf; }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using BT = ItemBlueprint.BlueprintType;
 
-// Issue 6: sentries act on their own; damage, loss, defence in numbers, decoys and pause.
+// Sentries act on their own; damage, loss, defence in numbers, decoys and pause.
 public class SentryTests : GameTest
 {
     static int Hp(Unit u) { return u.unitDatas.structureCur; }
