@@ -14,7 +14,7 @@ public class AutoFocus : MonoBehaviour {
     private Transform dofTransformTarget;
 
     /// <summary>
-    /// Defaults the focus target to this object until SetDofTranformTarget picks another.
+    /// Defaults the focus target to this object until SetDofTransformTarget picks another.
     /// </summary>
     void Awake () {
         dofTransformTarget = this.transform;
@@ -36,7 +36,7 @@ public class AutoFocus : MonoBehaviour {
     public void UpdateCamDistance(float distance) {
     }
 
-    public void SetDofTranformTarget (Transform t = null) {
+    public void SetDofTransformTarget (Transform t = null) {
         // Passing null resets the target back to this object.
         dofTransformTarget = (t != null) ? t : this.transform;
     }

@@ -64,7 +64,7 @@ public class CameraManager : MonoBehaviour {
 		transform.rotation = Quaternion.Euler (axisX, axisY, 0f);
 	}
 
-	public void SetDofTranformTarget (Transform t) {
-		autoFocus.SetDofTranformTarget (t);
+	public void SetDofTransformTarget (Transform t) {
+		autoFocus.SetDofTransformTarget (t);
 	}
 }

@@ -146,7 +146,7 @@ public class GameManager: MonoBehaviour
         // the screen fade-in, which happens 2 seconds after set-up.
         Invoke("FadeSceneOn", 2f);
 
-        if (SaveManager.Sm.IsFisrtLaunch() && !RootManager.Rm.debugStartMode)
+        if (SaveManager.Sm.IsFirstLaunch() && !RootManager.Rm.debugStartMode)
         {
             DisplayInitialMessage();
         }

@@ -32,11 +32,11 @@ public class ItemEntropyTower : MonoBehaviour {
     [SerializeField] bool towerIsActive = false;
 
     // COROUTINES
-    IEnumerator ActiovationCoroutine;
+    IEnumerator activationCoroutine;
 
     void OnDisable() {
-        if (ActiovationCoroutine != null) {
-            StopCoroutine(ActiovationCoroutine);
+        if (activationCoroutine != null) {
+            StopCoroutine(activationCoroutine);
         }
     }
 
@@ -71,11 +71,11 @@ public class ItemEntropyTower : MonoBehaviour {
             SaveManager.Sm.GetGlobalDataItem("mainKeyActiveEntropy").isActive = true;
             exitPortal.CheckOperationalState();
             // Stop any running sequence first so two sequences never fight over camera priority.
-            if (ActiovationCoroutine != null) {
-                StopCoroutine(ActiovationCoroutine);
+            if (activationCoroutine != null) {
+                StopCoroutine(activationCoroutine);
             }
-            ActiovationCoroutine = ActiveStateAnim();
-            StartCoroutine(ActiovationCoroutine);
+            activationCoroutine = ActiveStateAnim();
+            StartCoroutine(activationCoroutine);
             entropyColumn.UseItem(true, 0);
         } else if (towerIsActive == true && totalActivePaths != 2) {
             entropyColumn.UseItem(false, 0);
@@ -94,7 +94,7 @@ public class ItemEntropyTower : MonoBehaviour {
     /// </summary>
     public IEnumerator ActiveStateAnim() {
         vCam.Priority = 11;
-        CameraManager.Cam.SetDofTranformTarget(vCamTarget);
+        CameraManager.Cam.SetDofTransformTarget(vCamTarget);
         elementPictCanvasGroup.alpha = 0;
         // A zero-length tween sets the start scale immediately.
         elementPictRectTransform.DOScale(0.5f, 0);
@@ -102,7 +102,7 @@ public class ItemEntropyTower : MonoBehaviour {
         elementPictCanvasGroup.DOFade(1, 0.8f).SetEase(Ease.OutCubic);
         elementPictRectTransform.DOScale(1, 0.8f).SetEase(Ease.InCubic);
         yield return new WaitForSeconds(1.2f);
-        CameraManager.Cam.SetDofTranformTarget(null);
+        CameraManager.Cam.SetDofTransformTarget(null);
         vCam.Priority = 0;
     }
 }

@@ -30,6 +30,6 @@ public class ItemMemoryPath : MonoBehaviour {
     }
 
     public void CheckConnection() {
-        memoryTower.CheckSymetry();
+        memoryTower.CheckSymmetry();
     }
 }

@@ -41,17 +41,17 @@ public class ItemMemoryTower : MonoBehaviour {
     [SerializeField] bool towerIsActive = false;
 
     // COROUTINES
-    IEnumerator ActiovationCoroutine;
+    IEnumerator activationCoroutine;
 
     void OnDisable() {
-        if (ActiovationCoroutine != null) {
-            StopCoroutine(ActiovationCoroutine);
+        if (activationCoroutine != null) {
+            StopCoroutine(activationCoroutine);
         }
     }
 
-    public void CheckSymetry() {
+    public void CheckSymmetry() {
         bool hasSymetry = true;
-        Debug.Log("CheckSymetry");
+        Debug.Log("CheckSymmetry");
         foreach (PairSibling ps in siblingList) {
             // Approximately avoids float noise on tile heights. With an empty siblingList the
             // check passes at once.
@@ -81,11 +81,11 @@ public class ItemMemoryTower : MonoBehaviour {
             SaveManager.Sm.GetGlobalDataItem("mainKeyActiveMemory").isActive = true;
             exitPortal.CheckOperationalState();
             // Stop any previous sequence so camera priority isn't reset mid-animation.
-            if (ActiovationCoroutine != null) {
-                StopCoroutine(ActiovationCoroutine);
+            if (activationCoroutine != null) {
+                StopCoroutine(activationCoroutine);
             }
-            ActiovationCoroutine = ActiveStateAnim();
-            StartCoroutine(ActiovationCoroutine);
+            activationCoroutine = ActiveStateAnim();
+            StartCoroutine(activationCoroutine);
         } else if (towerIsActive == true && hasSymetry == false) {
             rotatingLightOff.SetActive(true);
             rotatingLightOn.SetActive(false);
@@ -101,14 +101,14 @@ public class ItemMemoryTower : MonoBehaviour {
 
     public IEnumerator ActiveStateAnim() {
         vCam.Priority = 11;
-        CameraManager.Cam.SetDofTranformTarget(vCamTarget);
+        CameraManager.Cam.SetDofTransformTarget(vCamTarget);
         elementPictCanvasGroup.alpha = 0;
         elementPictRectTransform.DOScale(0.5f, 0);
         yield return new WaitForSeconds(2.0f);
         elementPictCanvasGroup.DOFade(1, 0.8f).SetEase(Ease.OutCubic);
         elementPictRectTransform.DOScale(1, 0.8f).SetEase(Ease.InCubic);
         yield return new WaitForSeconds(1.2f);
-        CameraManager.Cam.SetDofTranformTarget(null);
+        CameraManager.Cam.SetDofTransformTarget(null);
         vCam.Priority = 0;
     }
 }

@@ -92,7 +92,7 @@ public class ItemPortal : MonoBehaviour {
         pulseTween = toLevelDisplayNameCanvasGroup.DOFade(1f, 0.4f).SetEase(Ease.OutCubic).OnComplete(InitPulse);
     }
 
-    public void TiggerPortalEffect() {
+    public void TriggerPortalEffect() {
         // Reset the effect first so a retrigger restarts it from the beginning.
         portalEffect.SetActive(false);
         StopCoroutine("PortalEffetTimeline");

@@ -10,7 +10,7 @@ using DG.Tweening;
 public class ItemTransmutationPortal : MonoBehaviour {
     [SerializeField] GameObject transmutEffect;
 
-    public void TiggerTransmutEffect() {
+    public void TriggerTransmutEffect() {
         transmutEffect.SetActive(false);
         // Started by name, so renaming the coroutine breaks this call without a compile error. The
         // timeline of an earlier trigger is stopped, else it would end the new effect early.

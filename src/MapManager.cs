@@ -259,8 +259,8 @@ public class MapManager : MonoBehaviour {
 
 						// The heuristic is the floored straight-line distance in rows (1.8 apart, the
 						// farthest a step goes), which does not change the stored dist, only queue order.
-						float tileDistHeurictisc = tileDistNew + TileDistHeuristic (targetTile.desiredPosition, nb.desiredPosition);
-						pQueue.Enqueue (nb, tileDistHeurictisc);
+						float tileDistHeuristic = tileDistNew + TileDistHeuristic (targetTile.desiredPosition, nb.desiredPosition);
+						pQueue.Enqueue (nb, tileDistHeuristic);
 					}
 				}
 			}

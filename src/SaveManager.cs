@@ -75,7 +75,7 @@ public class SaveManager : MonoBehaviour
         RootManager.Rm.LaunchGame();
     }
 
-    public bool IsFisrtLaunch()
+    public bool IsFirstLaunch()
     {
         return saveGameData.savedLevels.Count == 0;
     }
@@ -124,7 +124,7 @@ public class SaveManager : MonoBehaviour
         {
             if (item.itemDatas.itemType == ItemDatas.ItemType.memoryTower)
             {
-                item.GetComponent<ItemMemoryTower>().CheckSymetry();
+                item.GetComponent<ItemMemoryTower>().CheckSymmetry();
             }
         }
         // The title shares the message box's canvas: it waits until the box (the intro, or one opened

@@ -8,9 +8,9 @@ using DG.Tweening;
 /// </summary>
 public class UIPluginItemRemoveBtn : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler
 {
-    [SerializeField] private UIPluginItemRemoveBtn.BntType bntType;
+    [SerializeField] private BtnType bntType;
     [SerializeField] private UIPluginItem pluginItem;
-    private enum BntType{ Del, Confirm, Abord}
+    private enum BtnType{ Del, Confirm, Abord}
 
     public void OnPointerEnter(PointerEventData eventData)
     {
@@ -27,13 +27,13 @@ public class UIPluginItemRemoveBtn : MonoBehaviour, IPointerEnterHandler, IPoint
     {
         // Any value outside the three cases does nothing on click.
         switch (bntType) {
-            case UIPluginItemRemoveBtn.BntType.Del:
+            case BtnType.Del:
                 pluginItem.DestroyPluginDel();
                 break;
-            case UIPluginItemRemoveBtn.BntType.Confirm:
+            case BtnType.Confirm:
                 pluginItem.DestroyPluginConfirm();
                 break;
-            case UIPluginItemRemoveBtn.BntType.Abord:
+            case BtnType.Abord:
                 pluginItem.DestroyPluginAbord();
                 break;
         }

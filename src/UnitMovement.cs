@@ -217,7 +217,7 @@ public class UnitMovement : MonoBehaviour
             DialogboxManager.Dm.AddMessageStack(new string[] { companionsInLevel.Count == 1 ? "402" : "403" });
         }
 
-        portal.TiggerPortalEffect();
+        portal.TriggerPortalEffect();
         if (portal.isEndOfGame)
         {
             MasterManager.Mm.GameEnded();
@@ -233,7 +233,7 @@ public class UnitMovement : MonoBehaviour
         TeamManager.Tm.DisbandUnit(unit, false);
         LeaveLevel();
         GameManager.Gm.companionsStasis.AddUnit(unit);
-        transmutationPortal.TiggerTransmutEffect();
+        transmutationPortal.TriggerTransmutEffect();
         DialogboxManager.Dm.AddMessageStack(new string[] { "405", "406" });
         GameManager.Gm.UpdateUnitsRelations();
     }
