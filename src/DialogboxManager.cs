@@ -285,7 +285,7 @@ public class DialogboxManager : MonoBehaviour
         {
             StopCoroutine(waitCloseAlertText);
         }
-        closeAlertText.GetComponent<Text>().text = "";
+        closeAlertText.text = "";
 
         if (messageStack.Count > 0)
         {

@@ -44,9 +44,9 @@ public class ItemEntropyTower : MonoBehaviour {
     /// Expects pathId inside pathActive and exactly four pathLight entries. The count is rebuilt
     /// from scratch each call, so repeated calls with the same value are harmless.
     /// </summary>
-    public void UpdateActivePaths(int pathId, bool b) {
-        Debug.Log("UpdateActivePaths :: " + pathId + " : " + b);
-        pathActive[pathId] = b;
+    public void UpdateActivePaths(int pathId, bool isActive) {
+        Debug.Log("UpdateActivePaths :: " + pathId + " : " + isActive);
+        pathActive[pathId] = isActive;
         totalActivePaths = 0;
         foreach (bool pa in pathActive) {
             if (pa) {

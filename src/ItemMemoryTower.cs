@@ -50,18 +50,18 @@ public class ItemMemoryTower : MonoBehaviour {
     }
 
     public void CheckSymmetry() {
-        bool hasSymetry = true;
+        bool hasSymmetry = true;
         Debug.Log("CheckSymmetry");
         foreach (PairSibling ps in siblingList) {
             // Approximately avoids float noise on tile heights. With an empty siblingList the
             // check passes at once.
             if (Mathf.Approximately(ps.siblingArr[0].thisItem.tile.tileDatas.Y, ps.siblingArr[1].thisItem.tile.tileDatas.Y) == false) {
-                hasSymetry = false;
+                hasSymmetry = false;
                 break;
             }
         }
 
-        if (towerIsActive == false && hasSymetry) {
+        if (towerIsActive == false && hasSymmetry) {
             rotatingLightOff.SetActive(false);
             rotatingLightOn.SetActive(true);
             towerIsActive = true;
@@ -86,7 +86,7 @@ public class ItemMemoryTower : MonoBehaviour {
             }
             activationCoroutine = ActiveStateAnim();
             StartCoroutine(activationCoroutine);
-        } else if (towerIsActive == true && hasSymetry == false) {
+        } else if (towerIsActive == true && hasSymmetry == false) {
             rotatingLightOff.SetActive(true);
             rotatingLightOn.SetActive(false);
             towerIsActive = false;

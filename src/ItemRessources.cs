@@ -51,7 +51,7 @@ public class ItemRessources : MonoBehaviour {
     }
 
     float GetSurroundingFactor() {
-        float sra = 1f;
+        float factor = 1f;
         enemyDirection = Vector3.zero;
         foreach (MapManager.DistTileItem dti in surroundingTiles) {
             if (string.IsNullOrEmpty(dti.tile.UnitId) == false && UnitsManager.Um.unitListGlobal[dti.tile.UnitId].unitDatas.unitFaction == Unit.UnitFaction.enemy) {
@@ -64,15 +64,15 @@ public class ItemRessources : MonoBehaviour {
                     if (enemyLookAtTween != null) {
                         enemyLookAtTween.Kill();
                     }
-                    enemyLookAtTween = failedPsTransform.DOLookAt(new Vector3(dti.tile.transform.position.x, dti.tile.transform.position.y, dti.tile.transform.position.z), 0.1f, AxisConstraint.None).SetEase(Ease.InOutSine);
+                    enemyLookAtTween = failedPsTransform.DOLookAt(dti.tile.transform.position, 0.1f, AxisConstraint.None).SetEase(Ease.InOutSine);
                 }
                 // Each enemy multiplies the factor by dist/(influenceDistance+1). With distance 3,
                 // one enemy at 2 gives 0.5, a second at 1 gives 0.125. An enemy at distance 0
                 // makes it 0.
-                sra = sra * dti.dist * (1 / (influenceDistance + 1));
+                factor = factor * dti.dist * (1 / (influenceDistance + 1));
             }
         }
-        return sra;
+        return factor;
     }
 
     public void ResetResourcesAmount(float eAmount = 0) {

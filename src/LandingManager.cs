@@ -206,7 +206,7 @@ public class LandingManager : MonoBehaviour
         // before it is fully visible.
         prefsMenu.DOFade(1f, 0.4f).SetEase(Ease.OutCubic);
         prefsMenu.interactable = true;
-        prefsMenu.GetComponent<CanvasGroup>().blocksRaycasts = true;
+        prefsMenu.blocksRaycasts = true;
     }
     public void HidePrefsMenu()
     {
@@ -221,7 +221,7 @@ public class LandingManager : MonoBehaviour
     {
         credits.DOFade(1f, 0.4f).SetEase(Ease.OutCubic);
         credits.interactable = true;
-        credits.GetComponent<CanvasGroup>().blocksRaycasts = true;
+        credits.blocksRaycasts = true;
     }
     // hide credits
     public void HideCredits()

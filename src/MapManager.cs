@@ -108,7 +108,7 @@ public class MapManager : MonoBehaviour {
 		}
 	}
 
-	public float SetYWorldCoord (float y) {
+	public float GetYWorldCoord (float y) {
 		return (y * tileStep);
 	}
 		

@@ -15,8 +15,7 @@ public class PluginCollectedItem
     /// Builds a new instance with the same type and unitId.
     /// </summary>
     public PluginCollectedItem Clone () {
-        PluginCollectedItem rClt = new PluginCollectedItem (type, unitId);
-        return rClt;
+        return new PluginCollectedItem (type, unitId);
     }
 
 }

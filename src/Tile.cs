@@ -106,7 +106,7 @@ public class Tile : MonoBehaviour {
 	/// Moves the tile, and what stands on it, to the height of level; a flatten settles faster.
 	/// </summary>
 	public void SetStepLevel (float level, bool flatten) {
-		float height = MapManager.Map.SetYWorldCoord (level);
+		float height = MapManager.Map.GetYWorldCoord (level);
 		float shift = height - transform.position.y;
 		float duration = flatten ? flattenDuration : stepDuration;
 		tileDatas.Y = height;

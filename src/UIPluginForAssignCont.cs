@@ -53,18 +53,18 @@ public class UIPluginForAssignCont : MonoBehaviour, IPointerEnterHandler, IPoint
         }
 
         //display units with a free plugin slot
-        foreach (KeyValuePair<string, Unit> unit in TeamManager.Tm.unitDictPlayer) {
-            Debug.Log(unit.Value.unitDatas.unitName);
-            Debug.Log(unit.Value.unitDatas.pluginsActive[0]);
-            Debug.Log(unit.Value.unitDatas.pluginsActive[1]);
+        foreach (KeyValuePair<string, Unit> unitPair in TeamManager.Tm.unitDictPlayer) {
+            Debug.Log(unitPair.Value.unitDatas.unitName);
+            Debug.Log(unitPair.Value.unitDatas.pluginsActive[0]);
+            Debug.Log(unitPair.Value.unitDatas.pluginsActive[1]);
             // The unit whose key matches teamDatas.unitNodeId is never offered as a target.
-            if (unit.Key != TeamManager.Tm.teamDatas.unitNodeId){
+            if (unitPair.Key != TeamManager.Tm.teamDatas.unitNodeId){
                 // A unit qualifies when either of its two slots is none; pluginsActive must hold
                 // at least two entries or indexing throws.
-                if (unit.Value.unitDatas.pluginsActive[0] == ItemBlueprint.BlueprintType.none || unit.Value.unitDatas.pluginsActive[1] == ItemBlueprint.BlueprintType.none){
+                if (unitPair.Value.unitDatas.pluginsActive[0] == ItemBlueprint.BlueprintType.none || unitPair.Value.unitDatas.pluginsActive[1] == ItemBlueprint.BlueprintType.none){
                     GameObject go = Instantiate(pluginForAssignPrefab);
                     go.transform.SetParent(pluginForAssignList.transform, false);
-                    go.GetComponent<UIPluginForAssign>().UnitItem = unit.Value;
+                    go.GetComponent<UIPluginForAssign>().UnitItem = unitPair.Value;
                     // PluginItem must be set before the list is opened, since its type is read
                     // here.
                     go.GetComponent<UIPluginForAssign>().pluginType = PluginItem.type;

@@ -13,11 +13,11 @@ public class UnitActionInRange
     /// <summary>
     /// Only stores the values; nothing here ranks or validates them against each other.
     /// </summary>
-    public UnitActionInRange(Tile _tile, float _distance, float _distanceAbs, ActionType a)
+    public UnitActionInRange(Tile _tile, float _distance, float _distanceAbs, ActionType _action)
     {
         this.tile = _tile;
         this.distance = _distance;
         this.distanceAbs = _distanceAbs;
-        this.action = a;
+        this.action = _action;
     }
 }

@@ -28,8 +28,8 @@ public class UnitAudio : MonoBehaviour
     {
         // Random.Range with int bounds excludes the upper bound, so any index up to Count - 1 can
         // be picked; an empty list throws.
-        int rdColor = Random.Range(0, this.stressed.Count);
-        curStressed = stressed[rdColor];
+        int rdIndex = Random.Range(0, this.stressed.Count);
+        curStressed = stressed[rdIndex];
 
         // A pitch between 0.95 and 1.05 keeps repeats of the same clip from sounding identical.
         float rdPitch = Random.Range(0.95f, 1.05f);
@@ -49,8 +49,8 @@ public class UnitAudio : MonoBehaviour
 
     public void PlayDamaged()
     {
-        int rdColor = Random.Range(0, this.damaged.Count);
-        curDamaged = damaged[rdColor];
+        int rdIndex = Random.Range(0, this.damaged.Count);
+        curDamaged = damaged[rdIndex];
 
         float rdPitch = Random.Range(0.95f, 1.05f);
         curDamaged.pitch = rdPitch;
@@ -73,8 +73,8 @@ public class UnitAudio : MonoBehaviour
     /// </summary>
     public void PlayMove()
     {
-        int rdColor = Random.Range(0, this.move.Count);
-        curMove = move[rdColor];
+        int rdIndex = Random.Range(0, this.move.Count);
+        curMove = move[rdIndex];
 
         if (curMove.isActiveAndEnabled)
         {

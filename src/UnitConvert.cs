@@ -41,7 +41,7 @@ public class UnitConvert : MonoBehaviour
             CanvasManager.Can.AddTeamCard(this.gameObject);
             CanvasManager.Can.UpdateTeamCardEmpty();
             // Dialogue when gain a new unit
-            DialogboxManager.Dm.AddMessageStack(new string[2] { "107", "112" });
+            DialogboxManager.Dm.AddMessageStack(new string[] { "107", "112" });
 
             // Iterating backwards keeps the indices valid while entries with this unit id are
             // removed from the saved level list.
