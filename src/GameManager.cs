@@ -137,7 +137,7 @@ public class GameManager: MonoBehaviour
         
         // The node is selected before UpdateUnitsRelations because StoreAllTileActions at its end
         // reads selectedUnit and would fail on null.
-        EventManager.SelectUnit(TeamManager.Tm.unitDictPlayer[TeamManager.Tm.teamDatas.unitNodeId].GetComponent<Unit>());
+        EventManager.SelectUnit(TeamManager.Tm.unitDictPlayer[TeamManager.Tm.teamDatas.unitNodeId]);
         UpdateUnitsRelations();
         
         CameraManager.Cam.SetExternalTarget(UnitsManager.Um.unitListGlobal["unit_node"].transform.position);
@@ -193,7 +193,7 @@ public class GameManager: MonoBehaviour
             trigComp.itemId = "item_" + trig.GetInstanceID().ToString();
 
             trigComp.tile = MapManager.Map.GetTileAt(trig.transform.position.x, trig.transform.position.z);
-            trigComp.tile.GetComponent<Tile>().AddTrigger(trigComp.itemId);
+            trigComp.tile.AddTrigger(trigComp.itemId);
         }
     }
 
@@ -915,7 +915,7 @@ public class GameManager: MonoBehaviour
 
         Quaternion targetRotation = Quaternion.LookRotation(direction);
 
-        GameObject shot001 = Instantiate(pfLaserShot001, (targetCoords - startCoords) / 2, targetRotation) as GameObject;
+        GameObject shot001 = Instantiate(pfLaserShot001, (targetCoords - startCoords) / 2, targetRotation);
         // The last flag is true when the shot does not beat the defence. Damage needs attack
         // strictly greater than defence.
         shot001.GetComponent<Shot001>().Fire(startCoords, targetCoords, attacker.AttackStrength <= defender.DefenseStrength);
@@ -935,7 +935,7 @@ public class GameManager: MonoBehaviour
 
         Quaternion targetRotation = Quaternion.LookRotation(direction);
 
-        GameObject shot001 = Instantiate(pfLaserShot001, (targetCoords - startCoords) / 2, targetRotation) as GameObject;
+        GameObject shot001 = Instantiate(pfLaserShot001, (targetCoords - startCoords) / 2, targetRotation);
         shot001.GetComponent<Shot001>().Fire(startCoords, targetCoords, true);
 
         // Disbanding needs disrupt strength strictly greater than defence, while the shot is
@@ -976,7 +976,7 @@ public class GameManager: MonoBehaviour
         // LET DECOY ITEM INITIATE ITSELF
 
         // 1 instantiate
-        GameObject item = Instantiate(prefabItemDecoy, tile.transform.position, Quaternion.identity, itemsCont.transform) as GameObject;
+        GameObject item = Instantiate(prefabItemDecoy, tile.transform.position, Quaternion.identity, itemsCont.transform);
         Item itemComponent = item.GetComponent<Item>();
         // 2 add to list
         itemComponent.itemDatas.itemId = "decoy"+tile.tileDatas.tileId;

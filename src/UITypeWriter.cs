@@ -105,12 +105,12 @@ public class UITypeWriter : MonoBehaviour
                     // The cut is inside an opening tag, so the text is shown only up to that tag.
                     currentText = inputText.Substring(0, index1); 
                 } else {
-                    int len = index2;
+                    int closeTagStart = index2;
                     int endIndex = index2;
                     //search end of color char
                     for(int i = index2 + 1; i < inputText.Length; i++){
                         if (inputText[i] == '<'){
-                            len = i;
+                            closeTagStart = i;
                         }
                         if (inputText[i] == '>'){
                             endIndex = i;
@@ -119,7 +119,7 @@ public class UITypeWriter : MonoBehaviour
                     }
                     if (index3 == -1){
                         // Inside coloured text: adds the closing tag so the colour ends properly.
-                        col = inputText.Substring(len, endIndex - len + 1); 
+                        col = inputText.Substring(closeTagStart, endIndex - closeTagStart + 1); 
                         currentText += col;
                     }else{
                         col = inputText.Substring(index3, endIndex - index3 + 1);
